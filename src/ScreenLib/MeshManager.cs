@@ -1,0 +1,41 @@
+using System.Collections;
+
+
+
+
+namespace ScreenLib
+{
+   public class MeshManager  {
+
+      protected ScreenManager SM;
+      public Hashtable meshTable = new Hashtable();
+
+      public MeshManager(ScreenManager sm)
+      {
+         SM = sm;
+      }
+
+      /// <summary>
+      /// Meshes are cached by file name, so the same path string loads only once.
+      /// </summary>
+      private S3DMesh ReserveSpace(string filename)
+      {
+         //checking whether mesh file has already been put into memory
+         S3DMesh test = (S3DMesh)meshTable[filename];
+         if(test == null)
+         {
+            S3DMesh newmesh = new S3DMesh(SM, filename);
+            meshTable[filename] = newmesh;
+            return newmesh;
+         }
+
+         return test;
+
+      }
+
+      public S3DMesh FromS3DMeshFile(string filename)
+      {
+         return ReserveSpace(filename);
+      }
+   }
+}

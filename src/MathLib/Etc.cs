@@ -1,6 +1,5 @@
 using System;
 using MathLib;
-using Physics;
 using DebugLib;
 
 using Microsoft.DirectX;

@@ -1,5 +1,4 @@
 using System;
-using ScreenLibCommon;
 
 namespace ScreenLib
 {

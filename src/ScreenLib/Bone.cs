@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using System.Collections;
+using System.IO;
 
 using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
@@ -53,6 +54,25 @@ namespace ScreenLib
 
 		//animation stuff, these are the keyframes
 		public ArrayList PositionKeys = new ArrayList();
+
+		/// <summary>
+		/// Reads one bone record: cf_bone, the bone's and its parent's 256-byte names, then its
+		/// key frames.
+		/// </summary>
+		public Bone(FileStream stream)
+		{
+			S4DFileTypes.cf_bone b = (S4DFileTypes.cf_bone)FileLib.FileSerializer.ReadStruct(stream, typeof(S4DFileTypes.cf_bone));
+			Name = FileLib.FileSerializer.ReadString(stream, 256);
+			ParentName = FileLib.FileSerializer.ReadString(stream, 256);
+			Location = new Vector3(b.x, b.y, b.z);
+			Yaw = b.Yaw;
+			Pitch = b.Pitch;
+			Roll = b.Roll;
+
+			object[] keys = FileLib.FileSerializer.ReadStruct(stream, typeof(S4DFileTypes.cf_bone_position_key), b.nKeys);
+			foreach (S4DFileTypes.cf_bone_position_key pk in keys)
+				AddKeyframe(pk);
+		}
 
 		/// <summary>
 		/// Linear search by name: the first bone whose Name matches becomes the parent, and a

@@ -17,6 +17,12 @@ namespace ScreenLib
       Color lightColor;
       Vector3 lightDirection;
 
+      public ImposterManager(ScreenManager s)
+      {
+         screen = s;
+         hash = new Hashtable();
+      }
+
       //resources are managed to ensure a unique imposter is made for each unique source mesh
       // there will still be a lot of repeated data here for suddenly generated imposters - hopefully not an issue
       // using mesh directly, so lod can be synchronized

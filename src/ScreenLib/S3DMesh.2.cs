@@ -278,6 +278,57 @@ namespace ScreenLib
 		public MathLib.BoundingBox box;
 
 		/// <summary>
+		/// Builds the buffers from the file records: normal i goes with vertex i, triangles index
+		/// the group's own vertices. center is the middle of the box, radius the farthest vertex
+		/// from it.
+		/// </summary>
+		public S3DMeshGroup(ScreenManager screen, object[] vertices, object[] normals, object[] triangles)
+		{
+			S3DMeshVertex[] v = new S3DMeshVertex[vertices.Length];
+			box = new MathLib.BoundingBox();
+			for (int i=0; i < v.Length; i++) {
+				S3DFileTypes.cf_vertex cv = (S3DFileTypes.cf_vertex)vertices[i];
+				v[i].v = new Vector3(cv.x, cv.y, cv.z);
+				v[i].tu = cv.u;
+				v[i].tv = cv.v;
+				if (i < normals.Length) {
+					S3DFileTypes.cf_normal cn = (S3DFileTypes.cf_normal)normals[i];
+					v[i].normal = new Vector3(cn.x, cn.y, cn.z);
+				}
+				if (i == 0) {
+					box.min = v[i].v;
+					box.max = v[i].v;
+				}
+				box.Extend(v[i].v);
+			}
+
+			center = box.GetCenter();
+			radius = 0;
+			for (int i=0; i < v.Length; i++) {
+				float r = (v[i].v - center).Length();
+				if (r > radius)
+					radius = r;
+			}
+
+			int[] indices = new int[triangles.Length * 3];
+			collisionTriangles = new S3DTriangle[triangles.Length];
+			for (int i=0; i < triangles.Length; i++) {
+				S3DFileTypes.cf_triangle t = (S3DFileTypes.cf_triangle)triangles[i];
+				indices[i*3] = t.v0;
+				indices[i*3+1] = t.v1;
+				indices[i*3+2] = t.v2;
+				collisionTriangles[i] = new S3DTriangle(v[t.v0].v, v[t.v1].v, v[t.v2].v);
+			}
+
+			VB = new ScreenVertexBuffer(typeof(S3DMeshVertex), v.Length, screen, Usage.None, S3DMeshVertex.Format, Pool.Managed);
+			VB.Fill(v);
+			IB = new ScreenIndexBuffer(screen, indices.Length, true);
+			IB.Fill(indices);
+
+			boundMesh = Mesh.Sphere(screen.device, radius, 12, 12);
+		}
+
+		/// <summary>
 		/// Test to see if the mesh is visible.  This only checks top level
 		/// </summary>
 		/// <param name="transform"></param>

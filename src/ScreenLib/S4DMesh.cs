@@ -216,6 +216,61 @@ namespace ScreenLib
 		public float radius;
 
 		/// <summary>
+		/// Like S3DMeshGroup's: baseVertices keep the bind pose with each vertex's bone, VB holds
+		/// that pose and DynamicVB, of the same size, takes the animated copy in workBuffer.
+		/// </summary>
+		public S4DMeshGroup(ScreenManager screen, object[] vertices, object[] normals, object[] triangles)
+		{
+			baseVertices = new SkinnedVertex[vertices.Length];
+			workBuffer = new S4DMeshVertex[vertices.Length];
+			MathLib.BoundingBox box = new MathLib.BoundingBox();
+			for (int i=0; i < baseVertices.Length; i++) {
+				S4DFileTypes.cf_vertex cv = (S4DFileTypes.cf_vertex)vertices[i];
+				baseVertices[i].v = new Vector3(cv.x, cv.y, cv.z);
+				baseVertices[i].tu = cv.u;
+				baseVertices[i].tv = cv.v;
+				baseVertices[i].boneIndex = cv.bone;
+				if (i < normals.Length) {
+					S4DFileTypes.cf_normal cn = (S4DFileTypes.cf_normal)normals[i];
+					baseVertices[i].n = new Vector3(cn.x, cn.y, cn.z);
+				}
+				if (i == 0) {
+					box.min = baseVertices[i].v;
+					box.max = baseVertices[i].v;
+				}
+				box.Extend(baseVertices[i].v);
+				workBuffer[i] = baseVertices[i];
+			}
+
+			center = box.GetCenter();
+			radius = 0;
+			for (int i=0; i < baseVertices.Length; i++) {
+				float r = (baseVertices[i].v - center).Length();
+				if (r > radius)
+					radius = r;
+			}
+
+			int[] indices = new int[triangles.Length * 3];
+			collisionTriangles = new S4DTriangle[triangles.Length];
+			for (int i=0; i < triangles.Length; i++) {
+				S4DFileTypes.cf_triangle t = (S4DFileTypes.cf_triangle)triangles[i];
+				indices[i*3] = t.v0;
+				indices[i*3+1] = t.v1;
+				indices[i*3+2] = t.v2;
+				collisionTriangles[i] = new S4DTriangle(baseVertices[t.v0].v, baseVertices[t.v1].v, baseVertices[t.v2].v);
+			}
+
+			VB = new ScreenVertexBuffer(typeof(S4DMeshVertex), workBuffer.Length, screen, Usage.None, S4DMeshVertex.Format, Pool.Managed);
+			VB.Fill(workBuffer);
+			DynamicVB = new ScreenVertexBuffer(typeof(S4DMeshVertex), workBuffer.Length, screen, Usage.Dynamic | Usage.WriteOnly, S4DMeshVertex.Format, Pool.Default);
+			DynamicVB.Fill(workBuffer);
+			IB = new ScreenIndexBuffer(screen, indices.Length, true);
+			IB.Fill(indices);
+
+			boundMesh = Mesh.Sphere(screen.device, radius, 12, 12);
+		}
+
+		/// <summary>
 		/// Test to see if the mesh is visible.  This only checks top level
 		/// </summary>
 		/// <param name="transform"></param>
@@ -304,5 +359,19 @@ namespace ScreenLib
 			screen.Pop();
 		}
 		
+	}
+
+	public struct S4DTriangle
+	{
+		public Vector3 v0;
+		public Vector3 v1;
+		public Vector3 v2;
+
+		public S4DTriangle(Vector3 x0, Vector3 x1, Vector3 x2)
+		{
+			v0 = x0;
+			v1 = x1;
+			v2 = x2;
+		}
 	}
 }

@@ -167,9 +167,25 @@ namespace World
             return Vector3.Lerp(lines[0].InterpolatedResult, lines[1].InterpolatedResult, distToIntersection);
         }
 
+        /// <summary>
+        /// x, y and radius are in grid units. Points within the radius rise by amount, falling off
+        /// to nothing at the edge; a negative amount carves. Normals are left to the caller.
+        /// </summary>
         public void Raise(float x, float y, float amount, float radius)
         {
-            
+            int x0 = Math.Max((int)Math.Ceiling(x - radius), 0);
+            int y0 = Math.Max((int)Math.Ceiling(y - radius), 0);
+            int x1 = Math.Min((int)Math.Floor(x + radius), width - 1);
+            int y1 = Math.Min((int)Math.Floor(y + radius), height - 1);
+            for (int j = y0; j <= y1; j++)
+            {
+                for (int i = x0; i <= x1; i++)
+                {
+                    float dist = (i - x) * (i - x) + (j - y) * (j - y);
+                    if (dist < radius * radius)
+                        heightMap[i + j * width] += amount * (1 - dist / (radius * radius));
+                }
+            }
         }
         #region accessors
         private int Width

@@ -228,6 +228,65 @@ namespace World
 			tw.WriteString(textureName[(int)Direction.Down]);
 			tw.WriteEndElement();
 			tw.WriteEndElement();
-		}		
+		}
+
+		/// <summary>
+		/// Centre, right and up of each face seen from inside the box, in Direction order.
+		/// </summary>
+		private static readonly Vector3[] faceAxes = new Vector3[18]
+		{
+			new Vector3(0,0,1), new Vector3(1,0,0), new Vector3(0,1,0),
+			new Vector3(1,0,0), new Vector3(0,0,-1), new Vector3(0,1,0),
+			new Vector3(0,0,-1), new Vector3(-1,0,0), new Vector3(0,1,0),
+			new Vector3(-1,0,0), new Vector3(0,0,1), new Vector3(0,1,0),
+			new Vector3(0,1,0), new Vector3(1,0,0), new Vector3(0,0,-1),
+			new Vector3(0,-1,0), new Vector3(1,0,0), new Vector3(0,0,1)
+		};
+
+		/// <summary>
+		/// Draws the faces as a box around the eye, with the camera's rotation only so that the
+		/// sky never comes nearer, and without depth, fog or lighting so that everything drawn
+		/// after it covers it.
+		/// </summary>
+		public void Draw(ScreenLib.Camera3D cam)
+		{
+			Device dev = screenRef.device;
+			bool fog = dev.RenderState.FogEnable;
+			screenRef.PushView();
+			screenRef.LoadViewMatrix(cam.GetCameraRotationMatrix());
+			screenRef.Push();
+			screenRef.LoadIdentity();
+			dev.RenderState.ZBufferEnable = false;
+			dev.RenderState.ZBufferWriteEnable = false;
+			dev.RenderState.FogEnable = false;
+			dev.RenderState.Lighting = false;
+			dev.RenderState.CullMode = Cull.None;
+			screenRef.SetDefaultTextureState();
+			dev.VertexFormat = WaterVertex.Format;
+			WaterVertex[] v = new WaterVertex[4];
+			for (int f = 0; f < 6; f++)
+			{
+				// Strip order: top left, top right, bottom left, bottom right.
+				for (int i = 0; i < 4; i++)
+				{
+					Vector3 r = faceAxes[f * 3 + 1] * ((i % 2) * 2 - 1);
+					Vector3 u = faceAxes[f * 3 + 2] * (1 - (i / 2) * 2);
+					v[i].v = (faceAxes[f * 3] + r + u) * 10.0f;
+					v[i].color = System.Drawing.Color.White.ToArgb();
+					v[i].tu = i % 2;
+					v[i].tv = i / 2;
+				}
+				screenRef.SetTexture(0, textureList[f]);
+				dev.DrawUserPrimitives(PrimitiveType.TriangleStrip, 2, v);
+			}
+			screenRef.SetTexture(0, null);
+			dev.RenderState.ZBufferEnable = true;
+			dev.RenderState.ZBufferWriteEnable = true;
+			dev.RenderState.FogEnable = fog;
+			dev.RenderState.Lighting = true;
+			dev.RenderState.CullMode = Cull.CounterClockwise;
+			screenRef.Pop();
+			screenRef.PopView();
+		}
 	}
 }

@@ -17,6 +17,8 @@ namespace World
 		
 		protected override bool PostInit()
 		{
+			if (mesh != null)
+				imp = screenRef.IM.GetImposter(mesh);
 			return true;
 		}
 

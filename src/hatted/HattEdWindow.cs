@@ -174,6 +174,24 @@ using MathLib;
 			int nIndex  // index of capability to retrieve
 			);
 
+		public HattEdWindow()
+		{
+			InitializeComponent();
+
+			progress = new WinFormsProgress(progressBar,statusLabel);
+			screen = new ScreenManager(mainView);
+			FrameTimer = new HPTimer();
+			IM = new InputManager(this);
+			winFont = new System.Drawing.Font("Tahoma",8.25f);
+			font = new Microsoft.DirectX.Direct3D.Font(screen.device,winFont);
+			sphereMesh = Mesh.Sphere(screen.device,1.0f,16,16);
+			entTypeList = new EntityTypeList();
+
+			consoleThread = new Thread(new ThreadStart(ConsoleThread));
+			consoleThread.IsBackground = true;
+			consoleThread.Start();
+		}
+
 
 		/// <summary>
 		/// The console runs on its own thread with its own message loop. GameConsole.GConsole is
@@ -1824,7 +1842,7 @@ using MathLib;
 
 		private void menuItem3_Click(object sender, System.EventArgs e)
 		{
-
+			worldManager.SaveProject(projectDesc.ModName,projectDesc.ProjectName);
 		}
 
 		private void HattEdWindow_Activated(object sender, System.EventArgs e)
@@ -2201,7 +2219,7 @@ using MathLib;
 				string fileName = file.FileName;
 
 				// Get rid of the current directory.
-				fileName = fileName.Replace(curdir.Substring(0,curdir.LastIndexOf('\\')),"..\\");
+				fileName = fileName.Replace(curdir.Substring(0,curdir.LastIndexOf(Path.DirectorySeparatorChar)),"..\\");
 
 				entTypeList.AddType(fileName);
 				entTypeList.FillTreeView(typeView);
@@ -2312,7 +2330,8 @@ using MathLib;
 			OpenProject form = new OpenProject();
 			if(form.ShowDialog() == DialogResult.OK)
 			{
-				worldManager = new WorldManager(screen,progress,form.modName,form.projectName,entTypeList);
+				projectDesc = new ProjectDesc(form.modName,form.projectName);
+				this.OpenProject(form.modName,form.projectName);
 			}
 		}
 

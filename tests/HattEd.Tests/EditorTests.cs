@@ -27,6 +27,8 @@ public class EditorTests : IDisposable
 		// Projects are saved beside the editor's folder: ..\<mod>\<project>.
 		Directory.CreateDirectory(Path.Combine(dir, "editor"));
 		Directory.SetCurrentDirectory(Path.Combine(dir, "editor"));
+		// Mono's file dialogs start in the desktop folder and stop at a message box where it is missing.
+		Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Desktop));
 		IConsole before = GameConsole.GConsole;
 		w = new HattEdWindow();
 		w.WindowState = FormWindowState.Normal;

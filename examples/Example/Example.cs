@@ -65,19 +65,23 @@ class Example
 		int treeHandle = (int)typeof(Dynamics.NewtonTriangleMesh).GetField("treeCollision", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tree);
 		Console.WriteLine("NewtonTriangleMesh: {0} faces from {1} mesh indices", NewtonWrapper.Newton.TreeCollisionFaces(treeHandle).Count, floorMesh.GetRawIndices().Count);
 
-		// S4D: a two-bone mesh animated through its key frames and drawn.
+		// S4D: a two-bone mesh animated through its key frames and drawn; Draw sets the bones'
+		// matrices for the frame, and UpdateAnimation moves the vertices by them.
 		S4DMesh skinned = new S4DMesh(screen, WriteS4D("arm.s4d"));
 		Bone arm = (Bone)skinned.RootBone.BoneList[0];
 		for (int frame = 0; frame < 3; frame++)
 		{
 			skinned.animFrame = frame;
+			skinned.Draw(screen);
 			foreach (S4DMeshGroup g in skinned.meshGroup)
 			{
 				g.UpdateAnimation(skinned);
 				g.DrawSkinned(screen);
 			}
-			skinned.Draw(screen);
-			Console.WriteLine("S4DMesh frame {0}: bone '{1}' at {2:F2} {3:F2} {4:F2}", frame, arm.Name, arm.cachedMatrix.M41, arm.cachedMatrix.M42, arm.cachedMatrix.M43);
+			S4DMeshVertex v = ((S4DMeshVertex[])skinned.meshGroup[0].DynamicVB.VB.Lock(0, LockFlags.None))[2];
+			skinned.meshGroup[0].DynamicVB.VB.Unlock();
+			Console.WriteLine("S4DMesh frame {0}: bone '{1}' at {2:F2} {3:F2} {4:F2}, its vertex drawn at {5:F2} {6:F2} {7:F2}", frame, arm.Name,
+				arm.cachedMatrix.M41, arm.cachedMatrix.M42, arm.cachedMatrix.M43, v.v.X, v.v.Y, v.v.Z);
 		}
 
 		// XMesh.
@@ -141,7 +145,8 @@ class Example
 	}
 
 	// One triangle on two bones: "root" at the origin, still, and "arm" one unit up, whose three
-	// key frames move it along x (a child gets the frame clamped to its parent's key count).
+	// key frames move it along x (a child gets the frame clamped to its parent's key count). Each
+	// vertex stands in its bone's space: the third one at the arm bone itself.
 	static string WriteS4D(string name)
 	{
 		string file = Path.Combine(dir, name);
@@ -151,7 +156,7 @@ class Example
 			FileSerializer.WriteObject(f, new S4DFileTypes.cf_mesh { nVertices = 3, nNormals = 3, nTriangles = 1, material = -1 });
 			FileSerializer.WriteObject(f, new S4DFileTypes.cf_vertex { x = 0, bone = 0 });
 			FileSerializer.WriteObject(f, new S4DFileTypes.cf_vertex { x = 1, bone = 0 });
-			FileSerializer.WriteObject(f, new S4DFileTypes.cf_vertex { y = 1, bone = 1 });
+			FileSerializer.WriteObject(f, new S4DFileTypes.cf_vertex { bone = 1 });
 			for (int i = 0; i < 3; i++)
 				FileSerializer.WriteObject(f, new S4DFileTypes.cf_normal { z = -1 });
 			FileSerializer.WriteObject(f, new S4DFileTypes.cf_triangle { v0 = 0, v1 = 2, v2 = 1 });

@@ -320,6 +320,8 @@ namespace ScreenLib
 				workBuffer[i] = (S4DMeshVertex)baseVertices[i];
 			
 				Bone b = (Bone)mesh.BoneList[baseVertices[i].boneIndex];
+				workBuffer[i].v.TransformCoordinate(b.cachedMatrix);
+				workBuffer[i].normal.TransformNormal(b.cachedMatrix);
 			}
 
 			// workBuffer must hold at least as many entries as baseVertices, and the dynamic

@@ -58,6 +58,8 @@ namespace Microsoft.DirectX
 			return new Vector3(r.X / r.W, r.Y / r.W, r.Z / r.W);
 		}
 		public void TransformCoordinate(Matrix sourceMatrix) { this = TransformCoordinate(this, sourceMatrix); }
+		/// <summary>As D3DXVec3TransformNormal: transforms (x, y, z, 0), leaving out the translation.</summary>
+		public void TransformNormal(Matrix sourceMatrix) { this = From(Num.Vector3.TransformNormal(N, sourceMatrix.N)); }
 
 		/// <summary>As D3DXVec3Unproject: viewport (screen x, y and depth) back to object space.</summary>
 		public static Vector3 Unproject(Vector3 v, Viewport viewport, Matrix projection, Matrix view, Matrix world)

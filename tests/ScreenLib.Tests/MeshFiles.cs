@@ -12,7 +12,7 @@ static class MeshFiles
 		public float[] xyz;      // x,y,z per vertex
 		public int[] tris;       // three vertex indices per triangle
 		public int material = -1;
-		public int bone;         // .s4d: bone index of every vertex
+		public int[] bones;      // .s4d: bone index of each vertex
 	}
 
 	public class BoneRec
@@ -67,7 +67,7 @@ static class MeshFiles
 			int n = part.xyz.Length / 3;
 			FileSerializer.WriteObject(f, new S4DFileTypes.cf_mesh { nVertices = n, nNormals = n, nTriangles = part.tris.Length / 3, material = -1 });
 			for (int i = 0; i < n; i++)
-				FileSerializer.WriteObject(f, new S4DFileTypes.cf_vertex { x = part.xyz[i * 3], y = part.xyz[i * 3 + 1], z = part.xyz[i * 3 + 2], bone = part.bone });
+				FileSerializer.WriteObject(f, new S4DFileTypes.cf_vertex { x = part.xyz[i * 3], y = part.xyz[i * 3 + 1], z = part.xyz[i * 3 + 2], bone = part.bones[i] });
 			for (int i = 0; i < n; i++)
 				FileSerializer.WriteObject(f, new S4DFileTypes.cf_normal { y = 1 });
 			for (int i = 0; i < part.tris.Length; i += 3)

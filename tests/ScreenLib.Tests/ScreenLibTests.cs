@@ -3,6 +3,7 @@ using System.Collections;
 using System.Drawing;
 using System.IO;
 using Microsoft.DirectX;
+using Microsoft.DirectX.Direct3D;
 using ScreenLib;
 using Xunit;
 using Part = MeshFiles.Part;
@@ -110,7 +111,7 @@ public class S4DMeshTests
 	public void BonesLoadIntoAHierarchyAndChildrenFollowTheirParentsKeyFrames()
 	{
 		ScreenManager screen = MeshFiles.Screen();
-		Part tri = new Part { xyz = new float[] { 0, 0, 0, 0, 1, 0, 1, 1, 0 }, tris = new int[] { 0, 1, 2 }, bone = 1 };
+		Part tri = new Part { xyz = new float[] { 0, 0, 0, 0, 1, 0, 1, 1, 0 }, tris = new int[] { 0, 1, 2 }, bones = new int[] { 1, 1, 1 } };
 		BoneRec child = new BoneRec { name = "arm", parent = "body", y = 2, keys = new float[][] { new float[] { 0, 0, 1, 0 } } };
 		BoneRec root = new BoneRec { name = "body", parent = "", x = 1, yaw = (float)Math.PI / 2,
 			keys = new float[][] { new float[] { 9, 9, 9, 0 }, new float[] { 0, 0, 3, 0 } } };
@@ -129,9 +130,21 @@ public class S4DMeshTests
 		Vector3 p = Vector3.TransformCoordinate(new Vector3(0, 0, 0), arm.cachedMatrix);
 		Assert.InRange((p - new Vector3(5, 2, 0)).Length(), 0, 1e-4f);
 
-		mesh.Draw(screen);
-		mesh.meshGroup[0].UpdateAnimation(mesh);
-		mesh.meshGroup[0].DrawSkinned(screen);
+
+		// Vertices stand in their bone's space. At frame 1 the still root's vertex stays and the
+		// arm's follows the arm's key frame: its key (0,0,1) and place (0,2,0) take it to (0,2,1).
+		tri.bones = new int[] { 1, 1, 0 };
+		tri.xyz = new float[] { 0, 0, 0, 1, 0, 0, 0, 0, 0 };
+		BoneRec still = new BoneRec { name = "body", parent = "", keys = new float[][] { new float[4], new float[4] } };
+		child.keys = new float[][] { new float[4], new float[] { 0, 0, 1, 0 } };
+		S4DMesh moving = new S4DMesh(screen, MeshFiles.S4D(tri, child, still));
+		moving.animFrame = 1;
+		moving.Draw(screen);
+		moving.meshGroup[0].UpdateAnimation(moving);
+		moving.meshGroup[0].DrawSkinned(screen);
+		S4DMeshVertex[] drawn = (S4DMeshVertex[])moving.meshGroup[0].DynamicVB.VB.Lock(0, LockFlags.None);
+		Assert.Equal(new Vector3(1, 0, 0), drawn[1].v);
+		Assert.Equal(new Vector3(0, 2, 1), drawn[2].v);
 	}
 }
 

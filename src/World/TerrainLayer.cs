@@ -162,7 +162,7 @@ namespace World
 
 		/// <summary>
 		/// Rebuilds the alpha map and the level-0 texels from genMode. For example, in Slope mode a
-		/// normal Y of 0.8 gives (0.8*1.25)^4*0.5 = 0.5, inverted to 0.5 and stored as alpha 127.
+		/// normal Y of 0.8 gives (0.8*1.25)^4*0.5 = 0.5, inverted to 0.5 and stored as alpha 128 (rounded to the nearest level).
 		/// </summary>
 		public void GenerateDeviceTexture(IProgressIndicator progress)
 		{
@@ -219,9 +219,9 @@ namespace World
 					if (float.IsNaN(color)) color=0;
 					if (color <0) color=0;
 					if (color >1) color=1;
-					test = color*255.0f;
+					test = (float)Math.Round(color*255.0f);
 					alphaMap[x + y*width] = Color.FromArgb((int)test, (int)test,(int)test,(int)test);
-					d[y, x] = (uint)Color.FromArgb((int)(color*255.0f),(int)test,(int)test,(int)test).ToArgb();
+					d[y, x] = (uint)Color.FromArgb((int)test,(int)test,(int)test,(int)test).ToArgb();
 					if (progress != null)
 						progress.Percentage = (float)(x + y * width) / (float)(width*height);
 				}

@@ -2065,6 +2065,7 @@ using MathLib;
 
 				entTypeList = new EntityTypeList();
 				entTypeList.ImportListFromMOB(fileDlg.FileName);
+				typeView.Nodes[0].Nodes.Clear();
 				entTypeList.FillTreeView(typeView);
 				typeView.ExpandAll();
 			}
@@ -2265,6 +2266,7 @@ using MathLib;
 				Directory.SetCurrentDirectory(curDir);
 				entTypeList = new EntityTypeList();
 				entTypeList.ImportMOB(fileDlg.FileName,worldManager,screen);
+				typeView.Nodes[0].Nodes.Clear();
 				entTypeList.FillTreeView(typeView);
 				typeView.ExpandAll();
 			}

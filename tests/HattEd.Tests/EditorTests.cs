@@ -499,8 +499,12 @@ public class EditorTests : IDisposable
 			b.Write(0.25f);
 			b.Write(90f);
 		}
+		TreeView tree = Get<TreeView>(w, "typeView");
+		w.entTypeList.AddType(Type("boulder", "stone"));
+		w.entTypeList.FillTreeView(tree);
 		AnswerFile(mob);
 		Get<MenuItem>(w, "menuImportObjects").PerformClick();
+		Assert.Equal(new[] { "rock.ini", "tree.ini" }, tree.Nodes[0].Nodes.Cast<TreeNode>().SelectMany(n => n.Nodes.Cast<TreeNode>()).Select(n => (string)n.Tag).OrderBy(t => t));
 		Entity e = w.worldManager.Scene.Entities.Cast<Entity>().Single();
 		Assert.Equal("tree.ini", e.Type.RelativePath);
 		Assert.Equal(new Vector3(0.25f * 32 * 4, 0, 0.75f * 16 * 4), e.Location);

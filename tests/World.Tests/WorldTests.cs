@@ -254,6 +254,10 @@ public class WorldTests
 		Assert.Equal(32, user.AlphaMap[7 + 7 * 16].A);
 		Assert.Equal(0, user.AlphaMap[0].A);
 		Assert.All(slope.AlphaMap, c => Assert.Equal(0, c.A));
+		// Generating the surface map gives a User layer back the alpha it was painted with.
+		int[] painted = user.AlphaMap.Select(c => (int)c.A).ToArray();
+		wm.GenerateSurfaceMap();
+		Assert.Equal(painted, user.AlphaMap.Select(c => (int)c.A));
 		wm.Paint(200, 150, 3, 0, 0);
 		Assert.Equal(0, user.AlphaMap[7 + 7 * 16].A);
 	}

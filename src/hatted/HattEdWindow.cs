@@ -141,7 +141,7 @@ using MathLib;
 		public MouseState mouseState;
 
 		DebugLib.ConsoleForm console;
-		System.Threading.Thread consoleThread;
+		bool closing;
 
 
 		public Point startDrag;
@@ -187,14 +187,13 @@ using MathLib;
 			sphereMesh = Mesh.Sphere(screen.device,1.0f,16,16);
 			entTypeList = new EntityTypeList();
 
-			consoleThread = new Thread(new ThreadStart(ConsoleThread));
-			consoleThread.IsBackground = true;
-			consoleThread.Start();
+			ConsoleThread();
 		}
 
 
 		/// <summary>
-		/// The console runs on its own thread with its own message loop. GameConsole.GConsole is
+		/// The console is shown on the main window's thread and runs in its message loop: under
+		/// Mono, a second UI thread shares libgdiplus and Xlib unsafely. GameConsole.GConsole is
 		/// pointed at it so other code can write to it.
 		/// </summary>
 		public void ConsoleThread()
@@ -202,7 +201,6 @@ using MathLib;
 			console = new ConsoleForm();
 			GameConsole.GConsole = console;
 			console.Show();
-			System.Windows.Forms.Application.Run(console);
 		}
 		
 		public void NewProject(string projectName)
@@ -1538,6 +1536,10 @@ using MathLib;
 						// yaw per unit.
 						worldManager.Scene.RotateSelectedEnts(((float)mouseState.X)*0.01f, 0.0f,0.0f);
 					}
+					else if (editMode == EditMode.PitchEnt)
+					{
+						worldManager.Scene.RotateSelectedEnts(0.0f, ((float)mouseState.Y)*0.01f,0.0f);
+					}
 					else if (editMode == EditMode.RaiseLowerEnt)
 					{
 						// The value is negated so that moving the mouse up, which gives a negative
@@ -2478,10 +2480,11 @@ using MathLib;
 
 		private void HattEdWindow_Closing(object sender, System.ComponentModel.CancelEventArgs e)
 		{
-			// The console thread is stopped first so that its message loop does not keep the
-			// process alive after the main window closes.
-			if (consoleThread != null)
-				consoleThread.Abort();
+			// Under Mono, Application.Exit closes the open forms again, which raises Closing
+			// again: the work is done the first time only.
+			if (closing)
+				return;
+			closing = true;
 
 			Application.Exit();
 		}

@@ -29,21 +29,11 @@ public class EditorTests : IDisposable
 		Directory.SetCurrentDirectory(Path.Combine(dir, "editor"));
 		// Mono's file dialogs start in the desktop folder and stop at a message box where it is missing.
 		Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Desktop));
-		IConsole before = GameConsole.GConsole;
 		w = new HattEdWindow();
 		w.WindowState = FormWindowState.Normal;
 		w.Show();
 		Pump();
-		// The console thread's form replaces GameConsole's console. Mono's drawing is not safe
-		// with several such threads in one process, so the thread is ended as closing the editor
-		// ends it once its console is up.
-		for (int i = 0; i < 100 && GameConsole.GConsole == before; i++)
-			Thread.Sleep(50);
-		console = GameConsole.GConsole;
-		Get<Thread>(w, "consoleThread").Abort();
 	}
-
-	readonly IConsole console;
 
 	public void Dispose()
 	{
@@ -207,14 +197,26 @@ public class EditorTests : IDisposable
 	}
 
 	[Fact]
-	public void StartShowsTheWindowWithItsArtAndTheConsoleThread()
+	public void StartShowsTheWindowWithItsArtAndTheConsole()
 	{
 		Assert.NotNull(w.Icon);
 		Assert.True(Get<ImageList>(w, "tbImageList").Images.Count >= 9);
 		Assert.Equal(2, Get<ImageList>(w, "objImageList").Images.Count);
 		Assert.NotNull(Get<ToolHat.ToolHatButton>(w, "toolHatButton3").MyIcon);
 		Assert.False(Get<TabControl>(w, "tabControl1").Visible);
-		Assert.IsType<ConsoleForm>(console);
+		ConsoleForm console = Assert.IsType<ConsoleForm>(GameConsole.GConsole);
+		Assert.True(console.Visible);
+		GameConsole.WriteLine("shown");
+		Assert.EndsWith("shown\n", Field<RichTextBox>(console, "consoleBox").Text);
+	}
+
+	[Fact]
+	public void ClosingTheWindowEndsTheEditorWithItsConsole()
+	{
+		Form console = (Form)GameConsole.GConsole;
+		w.Close();
+		Assert.False(w.Created);
+		Assert.False(console.Created);
 	}
 
 	[Fact]
@@ -457,7 +459,7 @@ public class EditorTests : IDisposable
 		Assert.Equal(30, still.Location.X);
 
 		// Mouse up raises the selection a quarter unit per unit of movement; right turns it
-		// 0.01 radian of yaw per unit.
+		// 0.01 radian of yaw per unit, down 0.01 radian of pitch.
 		ObjectTool("rdRaiseLower");
 		Drag(view, x, y, 0, -40);
 		Assert.Equal(10, moved.HeightOffset, 3);
@@ -465,7 +467,10 @@ public class EditorTests : IDisposable
 		ObjectTool("rdRotateYaw");
 		Drag(view, x, y, 30, 0);
 		Assert.Equal(0.3f, moved.Rotation.Y, 3);
-		Assert.Equal(0, still.HeightOffset + still.Rotation.Y);
+		ObjectTool("rdRotatePitch");
+		Drag(view, x, y, 0, 20);
+		Assert.Equal(0.2f, moved.Rotation.X, 3);
+		Assert.Equal(0, still.HeightOffset + still.Rotation.Y + still.Rotation.X);
 	}
 
 	// Holds the left button at x, y and moves the mouse by dx, dy over one frame.

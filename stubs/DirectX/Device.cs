@@ -1,9 +1,9 @@
 // Stand-in for Managed DirectX 1.1 (Microsoft.DirectX.Direct3D.Device and its state): a plain device
 // that draws nothing. It keeps the state the code sets and gives it back (transforms, viewport taken
-// from the window's client size, render, sampler and texture-stage states, lights, material, textures,
-// render targets, stream sources, indices, vertex format); state blocks capture and apply that state.
-// Clear, BeginScene, EndScene, the Draw calls and Present do nothing; the device is never lost, so
-// DeviceLost and DeviceReset never fire.
+// from the window's client size, render, sampler and texture-stage states, lights, material, render
+// targets, indices, vertex format); state blocks capture and apply that state. SetTexture,
+// SetStreamSource, Clear, BeginScene, EndScene, the Draw calls and Present do nothing; the device is
+// never lost, so DeviceLost and DeviceReset never fire.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -12,11 +12,7 @@ using System.Windows.Forms;
 
 namespace Microsoft.DirectX.Direct3D
 {
-	public class GraphicsException : DirectXException
-	{
-		public GraphicsException() { }
-		public GraphicsException(string message) : base(message) { }
-	}
+	public class GraphicsException : DirectXException { }
 	public class DeviceLostException : GraphicsException { }
 	public class DeviceNotResetException : GraphicsException { }
 	public class OutOfVideoMemoryException : GraphicsException { }
@@ -41,7 +37,6 @@ namespace Microsoft.DirectX.Direct3D
 	public partial struct Material
 	{
 		public Color Diffuse, Ambient, Specular, Emissive;
-		public float SpecularSharpness;
 	}
 
 	/// <summary>A set of named states; each property gives Direct3D's default until it is set.</summary>
@@ -182,10 +177,6 @@ namespace Microsoft.DirectX.Direct3D
 		public LightsCollection Lights = new LightsCollection();
 		public Material Material;
 		public Viewport Viewport;
-		public BaseTexture[] Textures = new BaseTexture[8];
-		public VertexBuffer[] Streams = new VertexBuffer[16];
-		public int[] StreamOffsets = new int[16];
-		public int[] StreamStrides = new int[16];
 		public IndexBuffer Indices;
 		public VertexFormats VertexFormat;
 
@@ -199,10 +190,6 @@ namespace Microsoft.DirectX.Direct3D
 			Lights.CopyFrom(s.Lights);
 			Material = s.Material;
 			Viewport = s.Viewport;
-			Textures = (BaseTexture[])s.Textures.Clone();
-			Streams = (VertexBuffer[])s.Streams.Clone();
-			StreamOffsets = (int[])s.StreamOffsets.Clone();
-			StreamStrides = (int[])s.StreamStrides.Clone();
 			Indices = s.Indices;
 			VertexFormat = s.VertexFormat;
 		}
@@ -210,7 +197,7 @@ namespace Microsoft.DirectX.Direct3D
 
 	/// <summary>Captures the device's state when made and on Capture; Apply puts it back. Every type
 	/// captures all of it.</summary>
-	public partial class StateBlock : IDisposable
+	public partial class StateBlock
 	{
 		Device device;
 		DeviceState saved = new DeviceState();
@@ -222,7 +209,6 @@ namespace Microsoft.DirectX.Direct3D
 		}
 		public void Capture() { saved.CopyFrom(device.state); }
 		public void Apply() { device.state.CopyFrom(saved); }
-		public void Dispose() { }
 	}
 
 	public partial class Device : IDisposable
@@ -252,13 +238,12 @@ namespace Microsoft.DirectX.Direct3D
 			Control w = presentParams.DeviceWindow != null ? presentParams.DeviceWindow : window;
 			int width = w.ClientSize.Width;
 			int height = w.ClientSize.Height;
-			Format f = presentParams.BackBufferFormat == Format.Unknown ? Format.X8R8G8B8 : presentParams.BackBufferFormat;
 			state = new DeviceState();
 			state.RenderState.ZBufferEnable = presentParams.EnableAutoDepthStencil;
 			renderTargets = new Surface[4];
-			SetRenderTarget(0, new Surface(width, height, f, Usage.RenderTarget, Pool.Default));
+			SetRenderTarget(0, new Surface(width, height, presentParams.BackBufferFormat));
 			depthStencil = presentParams.EnableAutoDepthStencil ?
-				new Surface(width, height, (Format)presentParams.AutoDepthStencilFormat, Usage.DepthStencil, Pool.Default) : null;
+				new Surface(width, height, (Format)presentParams.AutoDepthStencilFormat) : null;
 		}
 
 
@@ -273,25 +258,8 @@ namespace Microsoft.DirectX.Direct3D
 		public IndexBuffer Indices { get { return state.Indices; } set { state.Indices = value; } }
 		public VertexFormats VertexFormat { get { return state.VertexFormat; } set { state.VertexFormat = value; } }
 
-		public void SetTexture(int stage, BaseTexture texture) { state.Textures[stage] = texture; }
-		public BaseTexture GetTexture(int stage) { return state.Textures[stage]; }
-
-		public void SetStreamSource(int streamNumber, VertexBuffer streamData, int offsetInBytes)
-		{
-			SetStreamSource(streamNumber, streamData, offsetInBytes, 0);
-		}
-		public void SetStreamSource(int streamNumber, VertexBuffer streamData, int offsetInBytes, int stride)
-		{
-			state.Streams[streamNumber] = streamData;
-			state.StreamOffsets[streamNumber] = offsetInBytes;
-			state.StreamStrides[streamNumber] = stride;
-		}
-		public VertexBuffer GetStreamSource(int streamNumber, out int offsetInBytes, out int stride)
-		{
-			offsetInBytes = state.StreamOffsets[streamNumber];
-			stride = state.StreamStrides[streamNumber];
-			return state.Streams[streamNumber];
-		}
+		public void SetTexture(int stage, BaseTexture texture) { }
+		public void SetStreamSource(int streamNumber, VertexBuffer streamData, int offsetInBytes) { }
 
 		public Surface GetRenderTarget(int renderTargetIndex) { return renderTargets[renderTargetIndex]; }
 
@@ -312,7 +280,7 @@ namespace Microsoft.DirectX.Direct3D
 
 		public Surface CreateRenderTarget(int width, int height, Format format, MultiSampleType multiSample, int multiSampleQuality, bool lockable)
 		{
-			return new Surface(width, height, format, Usage.RenderTarget, Pool.Default);
+			return new Surface(width, height, format);
 		}
 
 		/// <summary>The device is never lost, so this never throws.</summary>

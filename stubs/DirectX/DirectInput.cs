@@ -36,11 +36,8 @@ namespace Microsoft.DirectX.DirectInput
 	[Flags]
 	public enum CooperativeLevelFlags
 	{
-		Exclusive = 1,
 		NonExclusive = 2,
-		Foreground = 4,
-		Background = 8,
-		NoWindowsKey = 16
+		Foreground = 4
 	}
 
 	public enum DeviceDataFormat
@@ -77,20 +74,18 @@ namespace Microsoft.DirectX.DirectInput
 
 	public struct MouseState
 	{
-		private int x, y, z;
+		private int x, y;
 		private byte[] buttons;
 
 		internal MouseState(int dx, int dy, byte[] b)
 		{
 			x = dx;
 			y = dy;
-			z = 0;
 			buttons = (byte[])b.Clone();
 		}
 
 		public int X { get { return x; } }
 		public int Y { get { return y; } }
-		public int Z { get { return z; } }
 
 		/// <summary>
 		/// Eight buttons (left, right, middle, ...); 0x80 while held, 0 otherwise.
@@ -101,7 +96,7 @@ namespace Microsoft.DirectX.DirectInput
 		}
 	}
 
-	public class Device : IDisposable, IMessageFilter
+	public class Device : IMessageFilter
 	{
 		const int WM_MOUSEMOVE = 0x200, WM_LBUTTONDOWN = 0x201, WM_LBUTTONUP = 0x202, WM_RBUTTONDOWN = 0x204,
 			WM_RBUTTONUP = 0x205, WM_MBUTTONDOWN = 0x207, WM_MBUTTONUP = 0x208, WM_KEYDOWN = 0x100, WM_KEYUP = 0x101,
@@ -141,11 +136,6 @@ namespace Microsoft.DirectX.DirectInput
 			acquired = true;
 		}
 
-		public void Unacquire()
-		{
-			acquired = false;
-		}
-
 		public KeyboardState GetCurrentKeyboardState()
 		{
 			if (!acquired)
@@ -163,11 +153,6 @@ namespace Microsoft.DirectX.DirectInput
 				dx = dy = 0;
 				return s;
 			}
-		}
-
-		public void Dispose()
-		{
-			Application.RemoveMessageFilter(this);
 		}
 
 		private void WindowDeactivate(object sender, EventArgs e)

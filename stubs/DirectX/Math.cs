@@ -7,11 +7,7 @@ using Microsoft.DirectX.Direct3D;
 
 namespace Microsoft.DirectX
 {
-	public class DirectXException : ApplicationException
-	{
-		public DirectXException() { }
-		public DirectXException(string message) : base(message) { }
-	}
+	public class DirectXException : ApplicationException { }
 
 	public partial struct Vector3
 	{
@@ -29,12 +25,8 @@ namespace Microsoft.DirectX
 
 		public static Vector3 operator +(Vector3 left, Vector3 right) { return From(left.N + right.N); }
 		public static Vector3 operator -(Vector3 left, Vector3 right) { return From(left.N - right.N); }
-		public static Vector3 operator -(Vector3 vec) { return new Vector3(-vec.X, -vec.Y, -vec.Z); }
 		public static Vector3 operator *(Vector3 left, float right) { return From(left.N * right); }
-		public static Vector3 operator *(float left, Vector3 right) { return From(right.N * left); }
-		public static bool operator ==(Vector3 left, Vector3 right) { return left.X == right.X && left.Y == right.Y && left.Z == right.Z; }
-		public static bool operator !=(Vector3 left, Vector3 right) { return !(left == right); }
-		public override bool Equals(object compare) { return compare is Vector3 && this == (Vector3)compare; }
+		public override bool Equals(object compare) { return compare is Vector3 && N == ((Vector3)compare).N; }
 		public override int GetHashCode() { return N.GetHashCode(); }
 
 		public float Length() { return N.Length(); }

@@ -176,8 +176,6 @@ namespace Microsoft.DirectX.Direct3D
 	public partial struct SurfaceDescription
 	{
 		public Format Format;
-		public Usage Usage;
-		public Pool Pool;
 		public int Width;
 		public int Height;
 	}
@@ -188,35 +186,20 @@ namespace Microsoft.DirectX.Direct3D
 		SurfaceDescription description;
 		Store store;
 
-		internal Surface(int width, int height, Format format, Usage usage, Pool pool)
+		internal Surface(int width, int height, Format format)
 		{
 			description.Width = width;
 			description.Height = height;
 			description.Format = format;
-			description.Usage = usage;
-			description.Pool = pool;
 		}
 
 		public SurfaceDescription Description { get { return description; } }
-		internal int BytesPerPixel
-		{
-			get
-			{
-				switch (description.Format)
-				{
-					case Format.A8: case Format.L8: return 1;
-					case Format.R5G6B5: case Format.X1R5G5B5: case Format.A1R5G5B5: case Format.A4R4G4B4: case Format.D16: return 2;
-					case Format.R8G8B8: return 3;
-					default: return 4;
-				}
-			}
-		}
 		internal byte[] Bytes
 		{
 			get
 			{
 				if (store == null)
-					store = new Store(new byte[description.Width * description.Height * BytesPerPixel]);
+					store = new Store(new byte[description.Width * description.Height * 4]);
 				return (byte[])store.data;
 			}
 		}
@@ -261,11 +244,9 @@ namespace Microsoft.DirectX.Direct3D
 
 		public TextureFilter AutoGenerateFilterType { get { return autoGenerateFilterType; } set { autoGenerateFilterType = value; } }
 
-		/// <summary>Rebuilds every smaller level from the one above it (4-byte formats only).</summary>
+		/// <summary>Rebuilds every smaller level from the one above it.</summary>
 		public void GenerateMipSubLevels()
 		{
-			if (levels[0].BytesPerPixel != 4)
-				return;
 			for (int i = 1; i < levels.Length; i++)
 				levels[i].ShrinkFrom(levels[i - 1], autoGenerateFilterType == TextureFilter.Point);
 		}
@@ -280,7 +261,7 @@ namespace Microsoft.DirectX.Direct3D
 				for (numLevels = 1; (Math.Max(width, height) >> numLevels) > 0; numLevels++) { }
 			levels = new Surface[numLevels];
 			for (int i = 0; i < numLevels; i++)
-				levels[i] = new Surface(Math.Max(1, width >> i), Math.Max(1, height >> i), format, usage, pool);
+				levels[i] = new Surface(Math.Max(1, width >> i), Math.Max(1, height >> i), format);
 		}
 
 		public SurfaceDescription GetLevelDescription(int level) { return levels[level].Description; }
@@ -328,25 +309,12 @@ namespace Microsoft.DirectX.Direct3D
 		}
 	}
 
-	/// <summary>A mesh that keeps only its counts; DrawSubset draws nothing.</summary>
-	public partial class Mesh : IDisposable
+	/// <summary>A mesh that keeps nothing; DrawSubset draws nothing.</summary>
+	public partial class Mesh
 	{
-		int faces;
-		int vertices;
-
-		Mesh(int faces, int vertices)
-		{
-			this.faces = faces;
-			this.vertices = vertices;
-		}
-
-		public int NumberFaces { get { return faces; } }
-		public int NumberVertices { get { return vertices; } }
-
-		/// <summary>Counts as D3DXCreateSphere's.</summary>
 		public static Mesh Sphere(Device device, float radius, int slices, int stacks)
 		{
-			return new Mesh(2 * slices * (stacks - 1), slices * (stacks - 1) + 2);
+			return new Mesh();
 		}
 		/// <summary>The adjacency is not worked out: it comes back null.</summary>
 		public static Mesh Sphere(Device device, float radius, int slices, int stacks, out GraphicsStream adjacency)
@@ -354,37 +322,31 @@ namespace Microsoft.DirectX.Direct3D
 			adjacency = null;
 			return Sphere(device, radius, slices, stacks);
 		}
-		public static Mesh Box(Device device, float width, float height, float depth)
-		{
-			return new Mesh(12, 24);
-		}
 		public static Mesh Box(Device device, float width, float height, float depth, out GraphicsStream adjacency)
 		{
 			adjacency = null;
-			return Box(device, width, height, depth);
+			return new Mesh();
 		}
 
 		/// <summary>Only checks that the file can be opened (throws when it cannot); nothing is read.</summary>
 		public static Mesh FromFile(string filename, MeshFlags options, Device device)
 		{
 			new FileStream(filename, FileMode.Open, FileAccess.Read).Close();
-			return new Mesh(0, 0);
+			return new Mesh();
 		}
 
 		public void DrawSubset(int attributeID) { }
-		public void Dispose() { }
 	}
 
 	public partial class Sprite { }
 
 	/// <summary>A font that draws nothing.</summary>
-	public partial class Font : IDisposable
+	public partial class Font
 	{
 		System.Drawing.Font font;
 
 		public Font(Device device, System.Drawing.Font font) { this.font = font; }
 		public int DrawText(Sprite sprite, string text, Rectangle rect, DrawTextFormat format, Color color) { return 0; }
-		public void Dispose() { }
 	}
 
 	public partial class Effect { }
@@ -427,16 +389,12 @@ namespace Microsoft.DirectX.Direct3D
 		public void MultiplyMatrix(Matrix matrix) { LoadMatrix(Top * matrix); }
 	}
 
-	public partial struct IntersectInformation
-	{
-		public int FaceIndex;
-		public float U, V, Dist;
-	}
+	public partial struct IntersectInformation { }
 
 	public sealed partial class Geometry
 	{
-		/// <summary>As D3DXIntersectTri: both faces count; the hit is p0 + U (p1 - p0) + V (p2 - p0) =
-		/// rayPosition + Dist rayDirection, with U, V, U + V in 0..1 and Dist at least 0.</summary>
+		/// <summary>As D3DXIntersectTri: both faces count; the hit is p0 + u (p1 - p0) + v (p2 - p0) =
+		/// rayPosition + dist rayDirection, with u, v, u + v in 0..1 and dist at least 0.</summary>
 		public static bool IntersectTri(Vector3 p0, Vector3 p1, Vector3 p2, Vector3 rayPosition, Vector3 rayDirection, out IntersectInformation intersectInformation)
 		{
 			intersectInformation = new IntersectInformation();
@@ -450,9 +408,6 @@ namespace Microsoft.DirectX.Direct3D
 			float u = Vector3.Dot(t, p) / det, v = Vector3.Dot(rayDirection, q) / det, dist = Vector3.Dot(e2, q) / det;
 			if (u < 0 || v < 0 || u + v > 1 || dist < 0)
 				return false;
-			intersectInformation.U = u;
-			intersectInformation.V = v;
-			intersectInformation.Dist = dist;
 			return true;
 		}
 	}

@@ -31,11 +31,8 @@ namespace Ode
 		[DllImport(Lib)] internal static extern void dWorldSetGravity(IntPtr w, double x, double y, double z);
 		[DllImport(Lib)] internal static extern void dWorldGetGravity(IntPtr w, double[] gravity);
 		[DllImport(Lib)] internal static extern void dWorldSetCFM(IntPtr w, double cfm);
-		[DllImport(Lib)] internal static extern double dWorldGetCFM(IntPtr w);
 		[DllImport(Lib)] internal static extern void dWorldSetERP(IntPtr w, double erp);
-		[DllImport(Lib)] internal static extern double dWorldGetERP(IntPtr w);
 		[DllImport(Lib)] internal static extern void dWorldSetQuickStepNumIterations(IntPtr w, int num);
-		[DllImport(Lib)] internal static extern int dWorldGetQuickStepNumIterations(IntPtr w);
 		[DllImport(Lib)] internal static extern int dWorldQuickStep(IntPtr w, double stepsize);
 
 		[DllImport(Lib)] internal static extern IntPtr dBodyCreate(IntPtr w);
@@ -45,7 +42,6 @@ namespace Ode
 		[DllImport(Lib)] internal static extern void dBodyAddForce(IntPtr b, double fx, double fy, double fz);
 		[DllImport(Lib)] internal static extern void dBodyEnable(IntPtr b);
 		[DllImport(Lib)] internal static extern void dBodyDisable(IntPtr b);
-		[DllImport(Lib)] internal static extern int dBodyIsEnabled(IntPtr b);
 		[DllImport(Lib)] internal static extern int dAreConnected(IntPtr b1, IntPtr b2);
 
 		[DllImport(Lib)] internal static extern void dMassSetZero(double[] mass);

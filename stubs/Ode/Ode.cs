@@ -140,19 +140,16 @@ namespace Ode
 
 		public double CFM
 		{
-			get { return Native.dWorldGetCFM(id); }
 			set { Native.dWorldSetCFM(id, value); }
 		}
 
 		public double ERP
 		{
-			get { return Native.dWorldGetERP(id); }
 			set { Native.dWorldSetERP(id, value); }
 		}
 
 		public int QuickStepNumIterations
 		{
-			get { return Native.dWorldGetQuickStepNumIterations(id); }
 			set { Native.dWorldSetQuickStepNumIterations(id, value); }
 		}
 
@@ -197,7 +194,6 @@ namespace Ode
 
 		public bool Enabled
 		{
-			get { return Native.dBodyIsEnabled(id) != 0; }
 			set
 			{
 				if (value)

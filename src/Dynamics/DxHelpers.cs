@@ -6,8 +6,8 @@ namespace Dynamics
 	public class DxHelpers
 	{
 		/// <summary>
-		/// Copies only the 3x3 rotation; row and column four are all zero, including M44, so the
-		/// result has no translation and is not a usable affine transform on its own.
+		/// Copies only the 3x3 rotation; row and column four are zero but for M44, which is 1, so
+		/// the result is a rotation with no translation.
 		/// </summary>
 		static public Microsoft.DirectX.Matrix Ode2DxMatrix(Ode.Matrix3 m)
 		{
@@ -31,7 +31,7 @@ namespace Dynamics
 			retMat.M41 = 0.0f;        
 			retMat.M42 = 0.0f;
 			retMat.M43 = 0.0f;
-			retMat.M44 = 0.0f;
+			retMat.M44 = 1.0f;
 
 
 			return retMat;

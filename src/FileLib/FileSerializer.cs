@@ -39,9 +39,9 @@ namespace FileLib
 		public static Object ReadStruct(FileStream f, Type anytype)
 		{
 			byte[] rawdatas = new byte[Marshal.SizeOf(anytype)];
-			// The count returned by Read is ignored; a short read leaves trailing zero bytes,
-			// which are marshalled as zero fields.
-			f.Read(rawdatas, 0, Marshal.SizeOf(anytype));
+			// A short read (the end of the file) gives null, as RawDeserialize does for short data.
+			if (f.Read(rawdatas, 0, Marshal.SizeOf(anytype)) < rawdatas.Length)
+				return null;
 			return RawDeserialize(rawdatas, anytype);
 		}
 
@@ -51,7 +51,8 @@ namespace FileLib
 			for(int i=0; i < nStructs; i++)
 			{
 				byte[] rawdatas = new byte[Marshal.SizeOf(anytype)];
-				f.Read(rawdatas, 0, Marshal.SizeOf(anytype));
+				if (f.Read(rawdatas, 0, Marshal.SizeOf(anytype)) < rawdatas.Length)
+					return null;
 				rawStructs[i] = RawDeserialize(rawdatas, anytype);
 			}
 			return rawStructs;

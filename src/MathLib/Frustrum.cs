@@ -128,6 +128,8 @@ namespace MathLib
 			planeList[5].B = matrix.M24 - matrix.M23;
 			planeList[5].C = matrix.M34 - matrix.M33;
 			planeList[5].D = matrix.M44 - matrix.M43;
+			planeList[4].Normalize();
+			planeList[5].Normalize();
 		}
 
 		//returns 0 if the box is outside, 1 if it intersects, 2 if it is inside

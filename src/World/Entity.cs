@@ -323,37 +323,39 @@ namespace World{
 		public void ImportListFromMOB(string filename) 
 		{
 			FileStream fs = File.OpenRead(filename);
-			int type = (int)FileSerializer.ReadStruct(fs,typeof(int));
-			// The first int is a file signature; any other value is rejected before anything is
-			// read.
-			if(type!=1329869901) throw new FileLoadException("Bad file type: "+filename);
+			try {
+				int type = (int)FileSerializer.ReadStruct(fs,typeof(int));
+				// The first int is a file signature; any other value is rejected before anything is
+				// read.
+				if(type!=1329869901) throw new FileLoadException("Bad file type: "+filename);
 
-			int numTypes = (int)FileSerializer.ReadStruct(fs,typeof(int));
-			int numObjects = (int)FileSerializer.ReadStruct(fs,typeof(int));
+				int numTypes = (int)FileSerializer.ReadStruct(fs,typeof(int));
+				int numObjects = (int)FileSerializer.ReadStruct(fs,typeof(int));
 
-			// Each name is a fixed 128-byte, zero-terminated field. Bytes that are invalid path
-			// characters are dropped instead of failing the read.
-			byte[] nameString = new byte[128];
-			string finalString = "";
-			bool invalidChar = false;
-			for(int i=0;i<numTypes;i++) {
-				fs.Read(nameString,0,128);
-				finalString = "";
-				for(int j=0;j<128;j++) {
-					if(nameString[j]==0) break;
-					invalidChar = false;
-					foreach(char c in Path.InvalidPathChars) {
-						if(nameString[j]==c) 
-							invalidChar = true;		
+				// Each name is a fixed 128-byte, zero-terminated field. Bytes that are invalid path
+				// characters are dropped instead of failing the read.
+				byte[] nameString = new byte[128];
+				string finalString = "";
+				bool invalidChar = false;
+				for(int i=0;i<numTypes;i++) {
+					fs.Read(nameString,0,128);
+					finalString = "";
+					for(int j=0;j<128;j++) {
+						if(nameString[j]==0) break;
+						invalidChar = false;
+						foreach(char c in Path.InvalidPathChars) {
+							if(nameString[j]==c) 
+								invalidChar = true;		
+						}
+						if(!invalidChar)
+							finalString += (char)nameString[j];
 					}
-					if(!invalidChar)
-						finalString += (char)nameString[j];
+					// A name already in the list (from an earlier import or lookup) keeps its type.
+					GetEntityType(finalString);
 				}
-				// Hashtable.Add throws on a duplicate key, so importing the same file twice, or a
-				// name already looked up, throws.
-				typeList.Add(finalString,new EntityType(finalString));
+			} finally {
+				fs.Close();
 			}
-			fs.Close();
 		}
 		public EntityType AddType(string filename) 
 		{
@@ -374,45 +376,47 @@ namespace World{
 		public void ImportMOB(string filename,WorldManager wm,ScreenManager screen)
 		{
 			FileStream fs = File.OpenRead(filename);
-			int type = (int)FileSerializer.ReadStruct(fs,typeof(int));
-			if(type!=1329869901) throw new FileLoadException("Bad file type: "+filename);
+			try {
+				int type = (int)FileSerializer.ReadStruct(fs,typeof(int));
+				if(type!=1329869901) throw new FileLoadException("Bad file type: "+filename);
 
-			int numTypes = (int)FileSerializer.ReadStruct(fs,typeof(int));
-			int numObjects = (int)FileSerializer.ReadStruct(fs,typeof(int));
+				int numTypes = (int)FileSerializer.ReadStruct(fs,typeof(int));
+				int numObjects = (int)FileSerializer.ReadStruct(fs,typeof(int));
 
-			System.Collections.ArrayList types = new System.Collections.ArrayList();
-			byte[] nameString = new byte[128];
-			string finalString = "";
-			bool invalidChar = false;
-			for(int i=0;i<numTypes;i++) {
-				fs.Read(nameString,0,128);
-				finalString = "";
-				for(int j=0;j<128;j++) {
-					if(nameString[j]==0) break;
-					invalidChar = false;
-					foreach(char c in Path.InvalidPathChars) {
-						if(nameString[j]==c) 
-							invalidChar = true;		
+				System.Collections.ArrayList types = new System.Collections.ArrayList();
+				byte[] nameString = new byte[128];
+				string finalString = "";
+				bool invalidChar = false;
+				for(int i=0;i<numTypes;i++) {
+					fs.Read(nameString,0,128);
+					finalString = "";
+					for(int j=0;j<128;j++) {
+						if(nameString[j]==0) break;
+						invalidChar = false;
+						foreach(char c in Path.InvalidPathChars) {
+							if(nameString[j]==c) 
+								invalidChar = true;		
+						}
+						if(!invalidChar)
+							finalString += (char)nameString[j];
 					}
-					if(!invalidChar)
-						finalString += (char)nameString[j];
+					EntityType curType = GetEntityType(finalString);
+					// Kept in file order because each object refers to its type by index into this
+					// list.
+					types.Add(curType);
 				}
-				EntityType curType = new EntityType(finalString);
-				typeList.Add(finalString,curType);
-				// Kept in file order because each object refers to its type by index into this
-				// list.
-				types.Add(curType);
+				MOBLoader.FileEntObject obj = new MOBLoader.FileEntObject();
+				for(int i=0;i<numObjects;i++) {
+					obj = (MOBLoader.FileEntObject)FileSerializer.ReadStruct(fs,typeof(MOBLoader.FileEntObject));
+					// x and y are fractions of the map: x scales by width times spacing, and y is
+					// flipped so 0 lies at the far edge. Yaw is stored in degrees; 0.017453292 is
+					// pi/180, so 90 becomes about 1.5708 radians.
+					wm.Scene.AddEnt((EntityType)(types[(int)obj.Type]),new Microsoft.DirectX.Vector3(obj.x*wm.Width*wm.Spacing,0,(1.0f-obj.y)*wm.Height*wm.Spacing),new Microsoft.DirectX.Vector3(0,obj.yaw*0.017453292f,0));
+				}
+				types.Clear(); types = null;
+			} finally {
+				fs.Close();
 			}
-			MOBLoader.FileEntObject obj = new MOBLoader.FileEntObject();
-			for(int i=0;i<numObjects;i++) {
-				obj = (MOBLoader.FileEntObject)FileSerializer.ReadStruct(fs,typeof(MOBLoader.FileEntObject));
-				// x and y are fractions of the map: x scales by width times spacing, and y is
-				// flipped so 0 lies at the far edge. Yaw is stored in degrees; 0.017453292 is
-				// pi/180, so 90 becomes about 1.5708 radians.
-				wm.Scene.AddEnt((EntityType)(types[(int)obj.Type]),new Microsoft.DirectX.Vector3(obj.x*wm.Width*wm.Spacing,0,(1.0f-obj.y)*wm.Height*wm.Spacing),new Microsoft.DirectX.Vector3(0,obj.yaw*0.017453292f,0));
-			}
-			types.Clear(); types = null;
-			fs.Close();
 		}
 
 		/// <summary>

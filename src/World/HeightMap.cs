@@ -162,8 +162,10 @@ namespace World
             Vector3 interpolatedVector = lines[1].TestPoint - lines[0].TestPoint;
 
             // This is the sample's fraction of the way between the two edge crossings. It blends
-            // the two edge-interpolated normals into the final one.
-            distToIntersection = interpolantVector.Length() / interpolatedVector.Length();
+            // the two edge-interpolated normals into the final one. Crossings that meet at one
+            // vertex (the sample itself) give that vertex's normal.
+            float crossingDistance = interpolatedVector.Length();
+            distToIntersection = crossingDistance == 0 ? 0 : interpolantVector.Length() / crossingDistance;
             return Vector3.Lerp(lines[0].InterpolatedResult, lines[1].InterpolatedResult, distToIntersection);
         }
 

@@ -179,8 +179,9 @@ namespace World
 			int height = des.Height;
 			System.Random r = new System.Random(0);
 
-			// One texel step in terrain units; the same step is used on both axes.
+			// One texel step in terrain units along each axis.
 			float dx = terrainWidth/width;
+			float dy = terrainHeight/height;
 			float test = 1.0f;
 			float color=1;
 
@@ -193,7 +194,7 @@ namespace World
 						color=1-((float)alphaMap[x + y*width].A)/255.0f;
 					}
 					else if (genMode == TexGen.Slope) {
-						color = TM.GetSmoothedNormal(x*dx*spacing,y*dx*(spacing),200).Y;
+						color = TM.GetSmoothedNormal(x*dx*spacing,y*dy*(spacing),200).Y;
 						color *= 1.25f;
 						color = (float)Math.Pow(color,4);
 						color *= 0.5f;
@@ -201,7 +202,7 @@ namespace World
 					}
 					else if (genMode == TexGen.WaterHeight) {
 						Vector3 norm;
-						float wh = TM.GetTerrainHeight(x*dx*spacing, y*dx*spacing, out norm);
+						float wh = TM.GetTerrainHeight(x*dx*spacing, y*dy*spacing, out norm);
 						float h = wh-TM.WaterHeight;
 						if (wh < TM.WaterHeight)
 							color=0;
@@ -343,7 +344,7 @@ namespace World
 		/// </summary>
 		public void WriteData(string filename)
 		{
-			FileStream fs = File.OpenWrite(filename);
+			FileStream fs = File.Create(filename);
 
 			for(int i=0;i<alphaWidth*alphaHeight;i++)
 				fs.WriteByte(AlphaMap[i].A);

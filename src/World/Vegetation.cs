@@ -29,6 +29,8 @@ namespace World
 		/// </summary>
 		public override void Draw(ScreenLib.Camera3D cam)
 		{
+			if (mesh == null)
+				return;
 			Vector3 lqtest = location;
 			lqtest.Y += mesh.Box.max.Y;
 		

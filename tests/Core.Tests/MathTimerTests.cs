@@ -52,6 +52,8 @@ public class FrustrumTests
 		Assert.False(f.PointInFrustrum(new Vector3(8, 0, 10)));
 		Assert.False(f.PointInFrustrum(new Vector3(0, -6, 10)));
 		Assert.False(f.PointInFrustrum(new Vector3(0, 0, -10)));
+		// 10 units past the far plane: a sphere of radius 5 is out.
+		Assert.False(f.SphereInFrustrum(new Vector3(0, 0, 110), 5));
 	}
 }
 

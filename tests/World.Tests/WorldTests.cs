@@ -179,6 +179,8 @@ public class WorldTests
 		wm.GetTerrainHeight(70, 64, out n);
 		Assert.True(n.X > 0.1f && n.Y > 0);
 		Assert.Equal(1, wm.GetSmoothedNormal(128, 64, 8).Y, 4);
+		// Sampled right on a grid vertex, where the two crossed edges meet at that vertex.
+		Assert.Equal(new Vector3(0, 1, 0), new HeightMap(12, 12).GetSmoothedNormal(7 * 0.7f, 11 * 0.7f, 0.7f));
 		wm.CarveTerrain(200, 150, 10, 5);
 		Assert.Equal(0, H(wm, 16, 16), 3);
 	}
@@ -260,6 +262,29 @@ public class WorldTests
 		Assert.Equal(painted, user.AlphaMap.Select(c => (int)c.A));
 		wm.Paint(200, 150, 3, 0, 0);
 		Assert.Equal(0, user.AlphaMap[7 + 7 * 16].A);
+		// Written over a longer file, the raw alpha file holds only this layer's bytes.
+		string raw = Path.Combine(dir, "alpha.raw");
+		File.WriteAllBytes(raw, new byte[1000]);
+		user.WriteData(raw);
+		Assert.Equal(16 * 16, new FileInfo(raw).Length);
+	}
+
+	[Fact]
+	public void GeneratedLayersSampleTheWholeOfANonSquareMap()
+	{
+		// 17 x 65 points, height rising along Z from 0 to 50 (the far edge, the image's top row).
+		WorldManager wm = new WorldManager(screen, null, 17, 65, 1);
+		string file = Path.Combine(dir, "ramp.bmp");
+		using (Bitmap b = new Bitmap(1, 2))
+		{
+			b.SetPixel(0, 0, Color.FromArgb(50, 50, 50));
+			b.SetPixel(0, 1, Color.Black);
+			b.Save(file, System.Drawing.Imaging.ImageFormat.Bmp);
+		}
+		wm.ImportHeightmap(file);
+		TerrainLayer shore = Layer(wm, "shore", TexGen.WaterHeight);
+		// Texel row 15 stands at Z = 15 * 65 / 16, height 47.6: alpha (1 - (47.6 / 50)^3) * 255.
+		Assert.Equal(35, shore.AlphaMap[15 * 16].A);
 	}
 
 	[Fact]
@@ -278,12 +303,17 @@ public class WorldTests
 			w.Write(0); w.Write(0.25f); w.Write(0.75f); w.Write(90f);
 			w.Write(0); w.Write(0.5f); w.Write(0f); w.Write(0f);
 		}
-		new EntityTypeList().ImportMOB(file, wm, screen);
+		EntityTypeList types = new EntityTypeList();
+		types.ImportMOB(file, wm, screen);
 		Assert.Equal(2, wm.Scene.Entities.Count);
 		Entity e = (Entity)wm.Scene.Entities[0];
 		Assert.Equal(new Vector3(33, 0, 33), e.Location);
 		Assert.Equal((float)(Math.PI / 2), e.Rotation.Y, 4);
 		Assert.Equal(new Vector3(66, 0, 132), ((Entity)wm.Scene.Entities[1]).Location);
+		// Imported again, the file's types are the ones already listed.
+		types.ImportMOB(file, wm, screen);
+		Assert.Equal(4, wm.Scene.Entities.Count);
+		Assert.Same(e.Type, ((Entity)wm.Scene.Entities[2]).Type);
 	}
 
 	[Fact]
@@ -378,6 +408,10 @@ public class WorldTests
 		Assert.True(screen.IM.hash.ContainsKey(((Entity)wm.Scene.Entities[1]).EntMesh));
 		wm.Scene.DeleteEntsOfType(types.GetEntityType(veg));
 		Assert.Same(b, Assert.Single(wm.Scene.Entities));
+		// Vegetation without a mesh draws nothing.
+		Entity bush = EntFactory.MakeEnt(screen, types.GetEntityType(veg));
+		bush.EntMesh = null;
+		bush.Draw(cam);
 	}
 
 	[Fact]

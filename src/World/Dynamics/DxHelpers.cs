@@ -22,9 +22,8 @@ namespace World.Dynamics
         /// <returns>DirectX Matrix</returns>
         public static mDX.Matrix Ode2DxMatrix(Matrix3 m)
         {
-            // Copies the 3x3 rotation into the upper-left block and narrows each double to float.
-            // M44 is left at 0 rather than 1, so the result is not a usable affine transform until
-            // the caller sets it.
+            // Copies the 3x3 rotation into the upper-left block and narrows each double to float;
+            // M44 is 1, so the result is a rotation with no translation.
             mDX.Matrix out_m = new mDX.Matrix();
             out_m.M11 = (float)m.m11;
             out_m.M12 = (float)m.m12;
@@ -44,7 +43,7 @@ namespace World.Dynamics
             out_m.M41 = 0;
             out_m.M42 = 0;
             out_m.M43 = 0;
-            out_m.M44 = 0;
+            out_m.M44 = 1;
 
             return out_m;
         }
@@ -129,8 +128,6 @@ namespace World.Dynamics
         /// </summary>
         public static mDX.Matrix GetTransform(Ode.Geom geom)        {
             mDX.Vector3 position = Ode2DxVector3(geom.Position);
-            // The rotation is converted through a quaternion instead of Ode2DxMatrix, which would
-            // leave M44 at 0.
             mDX.Quaternion rotation = Ode2DxQuaternion(geom.Rotation.ToQuaternion());
 
             // DirectX uses row vectors, so rotation times translation rotates first and then moves

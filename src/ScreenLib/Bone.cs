@@ -110,6 +110,7 @@ namespace ScreenLib
 		//matricies as we go
 		public void UpdateMatrixCache(Matrix currentTransform, int frame)
 		{
+			int askedFrame = frame;
 			//make the frame get truncated to the number of frames we keep
 			if (frame >= PositionKeys.Count)
 			{
@@ -136,9 +137,8 @@ namespace ScreenLib
 			//and also do it for this bones children
 			foreach(Bone b in BoneList)
 			{
-				// Children get the frame after it has been clamped to this bone's key count, which
-				// may differ from their own count.
-				b.UpdateMatrixCache(cachedMatrix,frame);
+				// Children get the frame as asked and clamp it to their own key count.
+				b.UpdateMatrixCache(cachedMatrix,askedFrame);
 			}
 		}
 		

@@ -151,9 +151,11 @@ namespace ScreenLib
          }
 
          screenRef.PopProjection();
+         sb.Dispose();
 
          //ok, now backlog all our textures onto a big square thing
-         optDim = (int)Math.Sqrt(textureList.Length);
+         // The smallest square grid that holds every view; cells past the last view stay empty.
+         optDim = (int)Math.Ceiling(Math.Sqrt(textureList.Length));
          optSize = optDim*texSize;
          optimizedTexture = 
             new ScreenTexture(screenRef, optSize, optSize, Format.A8R8G8B8, true);
@@ -170,7 +172,8 @@ namespace ScreenLib
          {
             for(j = 0; j < optDim; j++)
             {
-               screenRef.DrawSprite(j*texSize, i*texSize, textureList[j + i*optDim]);
+               if (j + i*optDim < textureList.Length)
+                  screenRef.DrawSprite(j*texSize, i*texSize, textureList[j + i*optDim]);
             }
          }
          screenRef.device.RenderState.ZBufferEnable = true;
@@ -283,9 +286,9 @@ namespace ScreenLib
          pVerts[3].v.Y = -0.5F;
          pVerts[3].v.Z = 0;
 
-         // Column and row use a fixed width of 4, which matches the grid only when optDim is 4.
-         float topX = ((float)(i % 4)) / (float)optDim;
-         float topY = ((float)(i / 4)) / (float)optDim;
+         // View i sits in column i % optDim and row i / optDim of the grid.
+         float topX = ((float)(i % optDim)) / (float)optDim;
+         float topY = ((float)(i / optDim)) / (float)optDim;
 
          pVerts[0].tu = topX;
          pVerts[0].tv = topY;
@@ -348,7 +351,7 @@ namespace ScreenLib
          screenRef.device.SetTexture(0, optimizedTexture.DXT);
 
          Matrix scale = Matrix.Scaling(worldHeight, worldHeight, 1);
-         Matrix rotation = Matrix.RotationYawPitchRoll( Etc.DegreeToRadian(negangle), 0, 0) ;
+         Matrix rotation = Matrix.RotationYawPitchRoll( Etc.DegreeToRadian(posAngle), 0, 0) ;
          Matrix translation = Matrix.Translation(location.X, location.Y, location.Z);
 
          Matrix finalMatrix = scale * rotation * translation ;
@@ -371,8 +374,8 @@ namespace ScreenLib
          pVerts[3].v.Y = -0.5F;
          pVerts[3].v.Z = 0;
 
-         float topX = ((float)(i % 4)) / (float)optDim;
-         float topY = ((float)(i / 4)) / (float)optDim;
+         float topX = ((float)(i % optDim)) / (float)optDim;
+         float topY = ((float)(i / optDim)) / (float)optDim;
 
          pVerts[0].tu = topX;
          pVerts[0].tv = topY;
@@ -430,7 +433,7 @@ namespace ScreenLib
          screenRef.device.SetTexture(0, textureList[i].DXT);
 
          Matrix scale = Matrix.Scaling(worldHeight, worldHeight, 1);
-         Matrix rotation = Matrix.RotationYawPitchRoll( Etc.DegreeToRadian(negangle), 0, 0) ;
+         Matrix rotation = Matrix.RotationYawPitchRoll( Etc.DegreeToRadian(posAngle), 0, 0) ;
          Matrix translation = Matrix.Translation(location.X, location.Y, location.Z);
 
          Matrix finalMatrix = scale * rotation * translation ;

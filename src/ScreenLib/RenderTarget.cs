@@ -21,7 +21,9 @@ namespace ScreenLib
 
         public void Dispose()
         {
-            renderSurface.Dispose();
+            // The surface is null when the constructor failed.
+            if (renderSurface != null)
+                renderSurface.Dispose();
         }
 
         ~RenderTarget()
@@ -40,8 +42,9 @@ namespace ScreenLib
         public void WriteManagedTexture(ScreenTexture managedTex, bool mirrorY)
         {
             // Only width and height of level 0 are compared; formats are not.
-            if (renderSurface.Description.Width != managedTex.DXT.GetSurfaceLevel(0).Description.Width ||
-                renderSurface.Description.Height != managedTex.DXT.GetSurfaceLevel(0).Description.Height)
+            Microsoft.DirectX.Direct3D.SurfaceDescription texDescription = managedTex.DXT.GetLevelDescription(0);
+            if (renderSurface.Description.Width != texDescription.Width ||
+                renderSurface.Description.Height != texDescription.Height)
             {
                 throw new Exception("Texture resolutions do not match");
             }

@@ -37,76 +37,79 @@ namespace ScreenLib
 		{
 			screen = screenRef;
 
-			// The stream is closed only at the end of a successful parse, so a throw partway
-			// through leaves it open.
+			// The stream is closed whether the parse succeeds or throws.
 			FileStream stream = File.OpenRead(filename);
-			S3DFileTypes.cf_header_t header = (S3DFileTypes.cf_header_t)FileLib.FileSerializer.ReadStruct(stream, typeof(S3DFileTypes.cf_header_t));
+			try {
+				S3DFileTypes.cf_header_t header = (S3DFileTypes.cf_header_t)FileLib.FileSerializer.ReadStruct(stream, typeof(S3DFileTypes.cf_header_t));
 			
-			//check ID string here
-			if (header.ID != 0x31443353)
-				throw new FileLoadException("Bad file type ID", filename);
+				//check ID string here
+				if (header.ID != 0x31443353)
+					throw new FileLoadException("Bad file type ID", filename);
 
-			meshGroup = new ArrayList();
-			// Sized from the header count, so a mesh's materialIndex must lie in
-			// 0..MaterialCount-1 or be -1.
-			materialList = new S3DMaterial[header.MaterialCount];
+				meshGroup = new ArrayList();
+				// Sized from the header count, so a mesh's materialIndex must lie in
+				// 0..MaterialCount-1 or be -1.
+				materialList = new S3DMaterial[header.MaterialCount];
 
-			//read in meshes
-			for (int i=0; i < header.MeshCount; i++) {
-				S3DFileTypes.cf_mesh meshHeader = (S3DFileTypes.cf_mesh)FileLib.FileSerializer.ReadStruct(stream, typeof(S3DFileTypes.cf_mesh));
-				// Each mesh record is a header followed by vertex, normal and triangle arrays
-				// whose counts it gives. All three must be read, even for a mesh that gets
-				// skipped, so the stream stays aligned with the next record.
-				object[] vertexIn = FileLib.FileSerializer.ReadStruct(stream, typeof(S3DFileTypes.cf_vertex), meshHeader.nVertices);
-				object[] normalIn = FileLib.FileSerializer.ReadStruct(stream, typeof(S3DFileTypes.cf_normal), meshHeader.nNormals);
-				object[] triangles = FileLib.FileSerializer.ReadStruct(stream, typeof(S3DFileTypes.cf_triangle), meshHeader.nTriangles);
+				//read in meshes
+				for (int i=0; i < header.MeshCount; i++) {
+					S3DFileTypes.cf_mesh meshHeader = (S3DFileTypes.cf_mesh)FileLib.FileSerializer.ReadStruct(stream, typeof(S3DFileTypes.cf_mesh));
+					// Each mesh record is a header followed by vertex, normal and triangle arrays
+					// whose counts it gives. All three must be read, even for a mesh that gets
+					// skipped, so the stream stays aligned with the next record.
+					object[] vertexIn = FileLib.FileSerializer.ReadStruct(stream, typeof(S3DFileTypes.cf_vertex), meshHeader.nVertices);
+					object[] normalIn = FileLib.FileSerializer.ReadStruct(stream, typeof(S3DFileTypes.cf_normal), meshHeader.nNormals);
+					object[] triangles = FileLib.FileSerializer.ReadStruct(stream, typeof(S3DFileTypes.cf_triangle), meshHeader.nTriangles);
 
-				// A mesh with no vertices is dropped. It then adds nothing to the box or the
-				// center sum, but the center is still divided by the full MeshCount.
-				if (vertexIn.Length > 0) {
-					S3DMeshGroup newmesh = new S3DMeshGroup(screen, vertexIn, normalIn, triangles);
-					newmesh.materialIndex = meshHeader.material;
+					// A mesh with no vertices is dropped. It then adds nothing to the box or the
+					// center sum, and the center is divided by the count of meshes kept.
+					if (vertexIn.Length > 0) {
+						S3DMeshGroup newmesh = new S3DMeshGroup(screen, vertexIn, normalIn, triangles);
+						newmesh.materialIndex = meshHeader.material;
 
-					//Calculate box
-					box.AddBox(newmesh.box);
+						//Calculate box
+						box.AddBox(newmesh.box);
 
-					//Calculate center
-					center += newmesh.center;
+						//Calculate center
+						center += newmesh.center;
 
-					// Indexes in meshGroup can be fewer than the file's mesh count because empty
-					// meshes are skipped, so they do not line up with file order.
-					meshGroup.Add(newmesh);
+						// Indexes in meshGroup can be fewer than the file's mesh count because empty
+						// meshes are skipped, so they do not line up with file order.
+						meshGroup.Add(newmesh);
+					}
 				}
-			}
 
-			//divide out center, smooth out radius calculations
-			center *= 1.0f / header.MeshCount;
+				//divide out center, smooth out radius calculations
+				if (meshGroup.Count > 0)
+					center *= 1.0f / meshGroup.Count;
 
-			//read in material information
-			for (int i=0; i < header.MaterialCount; i++) {
-				S3DFileTypes.cf_material mat = (S3DFileTypes.cf_material)FileLib.FileSerializer.ReadStruct(stream, typeof(S3DFileTypes.cf_material));
+				//read in material information
+				for (int i=0; i < header.MaterialCount; i++) {
+					S3DFileTypes.cf_material mat = (S3DFileTypes.cf_material)FileLib.FileSerializer.ReadStruct(stream, typeof(S3DFileTypes.cf_material));
 					
-				// Each material has two fixed 256-byte name fields. Each name ends at the first
-				// zero byte, and each byte maps straight to one char.
-				byte[] strByte = new byte[256];
+					// Each material has two fixed 256-byte name fields. Each name ends at the first
+					// zero byte, and each byte maps straight to one char.
+					byte[] strByte = new byte[256];
 				
-				//read in texname
-				stream.Read(strByte, 0, 256);
-				string texname = "";
-				for (int j=0; j < 256; j++) {
-					if (strByte[j] == 0) break;
-					texname += (char)(strByte[j]);
-				}
+					//read in texname
+					stream.Read(strByte, 0, 256);
+					string texname = "";
+					for (int j=0; j < 256; j++) {
+						if (strByte[j] == 0) break;
+						texname += (char)(strByte[j]);
+					}
 
-				stream.Read(strByte, 0, 256);
-				string alphatexname = "";
-				for (int j=0; j<256; j++) {
-					if (strByte[j] == 0) break;
-					alphatexname += (char)(strByte[j]);
+					stream.Read(strByte, 0, 256);
+					string alphatexname = "";
+					for (int j=0; j<256; j++) {
+						if (strByte[j] == 0) break;
+						alphatexname += (char)(strByte[j]);
+					}
+					materialList[i] = new S3DMaterial(screen, filename, texname, alphatexname, mat);
 				}
-				materialList[i] = new S3DMaterial(screen, filename, texname, alphatexname, mat);
+			} finally {
+				stream.Close();
 			}
-			stream.Close();
 
 			// Radius is the largest distance from the overall center to a group's center, plus
 			// that group's own radius. So the sphere encloses every group sphere. Example: a group

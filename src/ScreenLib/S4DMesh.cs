@@ -91,67 +91,70 @@ namespace ScreenLib
 		public S4DMesh(ScreenManager screen, string filename)
 		{
 			FileStream stream = File.OpenRead(filename);
-			S4DFileTypes.cf_header_t header = (S4DFileTypes.cf_header_t)FileLib.FileSerializer.ReadStruct(stream, typeof(S4DFileTypes.cf_header_t));
+			try {
+				S4DFileTypes.cf_header_t header = (S4DFileTypes.cf_header_t)FileLib.FileSerializer.ReadStruct(stream, typeof(S4DFileTypes.cf_header_t));
 			
-			//check ID string here
-			if (header.ID != 0x31443453)
-				throw new FileLoadException("Bad file type ID", filename);
+				//check ID string here
+				if (header.ID != 0x31443453)
+					throw new FileLoadException("Bad file type ID", filename);
 
-			// Unlike S3D, every mesh record becomes a group, including ones with no vertices, so
-			// indexes match file order.
-			meshGroup = new S4DMeshGroup[header.MeshCount];
-			materialList = new S4DMaterial[header.MaterialCount];
+				// Unlike S3D, every mesh record becomes a group, including ones with no vertices, so
+				// indexes match file order.
+				meshGroup = new S4DMeshGroup[header.MeshCount];
+				materialList = new S4DMaterial[header.MaterialCount];
 
-			//read in meshes
-			for (int i=0; i < header.MeshCount; i++) {
-				S4DFileTypes.cf_mesh meshHeader = (S4DFileTypes.cf_mesh)FileLib.FileSerializer.ReadStruct(stream, typeof(S4DFileTypes.cf_mesh));
-				object[] vertexIn = FileLib.FileSerializer.ReadStruct(stream, typeof(S4DFileTypes.cf_vertex), meshHeader.nVertices);
-				object[] normalIn = FileLib.FileSerializer.ReadStruct(stream, typeof(S4DFileTypes.cf_normal), meshHeader.nNormals);
-				object[] triangles = FileLib.FileSerializer.ReadStruct(stream, typeof(S4DFileTypes.cf_triangle), meshHeader.nTriangles);
+				//read in meshes
+				for (int i=0; i < header.MeshCount; i++) {
+					S4DFileTypes.cf_mesh meshHeader = (S4DFileTypes.cf_mesh)FileLib.FileSerializer.ReadStruct(stream, typeof(S4DFileTypes.cf_mesh));
+					object[] vertexIn = FileLib.FileSerializer.ReadStruct(stream, typeof(S4DFileTypes.cf_vertex), meshHeader.nVertices);
+					object[] normalIn = FileLib.FileSerializer.ReadStruct(stream, typeof(S4DFileTypes.cf_normal), meshHeader.nNormals);
+					object[] triangles = FileLib.FileSerializer.ReadStruct(stream, typeof(S4DFileTypes.cf_triangle), meshHeader.nTriangles);
 
-				meshGroup[i] = new S4DMeshGroup(screen, vertexIn, normalIn, triangles);
-				meshGroup[i].materialIndex = meshHeader.material;
-			}
+					meshGroup[i] = new S4DMeshGroup(screen, vertexIn, normalIn, triangles);
+					meshGroup[i].materialIndex = meshHeader.material;
+				}
 
-			//read in material information
-			for (int i=0; i < header.MaterialCount; i++) {
-				S4DFileTypes.cf_material mat = (S4DFileTypes.cf_material)FileLib.FileSerializer.ReadStruct(stream, typeof(S4DFileTypes.cf_material));
+				//read in material information
+				for (int i=0; i < header.MaterialCount; i++) {
+					S4DFileTypes.cf_material mat = (S4DFileTypes.cf_material)FileLib.FileSerializer.ReadStruct(stream, typeof(S4DFileTypes.cf_material));
 					
-				byte[] strByte = new byte[256];
+					byte[] strByte = new byte[256];
 				
-				//read in texname
-				stream.Read(strByte, 0, 256);
-				string texname = "";
-				for (int j=0; j < 256; j++) {
-					if (strByte[j] == 0) break;
-					texname += (char)(strByte[j]);
+					//read in texname
+					stream.Read(strByte, 0, 256);
+					string texname = "";
+					for (int j=0; j < 256; j++) {
+						if (strByte[j] == 0) break;
+						texname += (char)(strByte[j]);
+					}
+
+					//Read in alpha texture
+					stream.Read(strByte, 0, 256);
+					string alphatexname = "";
+					for (int j=0; j<256; j++) {
+						if (strByte[j] == 0) break;
+						alphatexname += (char)(strByte[j]);
+					}
+					materialList[i] = new S4DMaterial(screen, filename, texname, alphatexname, mat);
 				}
 
-				//Read in alpha texture
-				stream.Read(strByte, 0, 256);
-				string alphatexname = "";
-				for (int j=0; j<256; j++) {
-					if (strByte[j] == 0) break;
-					alphatexname += (char)(strByte[j]);
+				//Read in bones
+				for (int i=0; i<header.BoneCount; i++)
+					BoneList.Add(new Bone(stream));
+
+				// The root is a bone with no parent name. If several have none, the last one wins. If
+				// none does, RootBone stays null and Draw fails.
+				foreach(Bone b in BoneList) {
+					if (b.ParentName == "")
+						RootBone = b;
+					// Hierarchy setup needs the full list, so it can only run after every bone is
+					// read.
+					b.SetupHiearchyData(BoneList);
 				}
-				materialList[i] = new S4DMaterial(screen, filename, texname, alphatexname, mat);
-			}
-
-			//Read in bones
-			for (int i=0; i<header.BoneCount; i++)
-				BoneList.Add(new Bone(stream));
-
-			// The root is a bone with no parent name. If several have none, the last one wins. If
-			// none does, RootBone stays null and Draw fails.
-			foreach(Bone b in BoneList) {
-				if (b.ParentName == "")
-					RootBone = b;
-				// Hierarchy setup needs the full list, so it can only run after every bone is
-				// read.
-				b.SetupHiearchyData(BoneList);
-			}
 			
-			stream.Close();
+			} finally {
+				stream.Close();
+			}
 			sphereMesh = Mesh.Sphere(screen.device, 5, 12, 12);
 		}
 

@@ -20,9 +20,9 @@ namespace ScreenLib
       {
          try
          {
-            // Always makes 32-bit indices whatever bit32 says. If creation fails, Size stays 0 and
-            // IB stays null.
-            IB = new IndexBuffer(typeof(int), numIndices, SM.device, Usage.None, Pool.Managed);
+            // 32-bit indices with bit32, else 16-bit. If creation fails, Size stays 0 and IB stays
+            // null.
+            IB = new IndexBuffer(bit32 ? typeof(int) : typeof(short), numIndices, SM.device, Usage.None, Pool.Managed);
             size = numIndices;
          } 
          catch
@@ -40,7 +40,7 @@ namespace ScreenLib
       {
          try
          {
-            IB = new IndexBuffer(typeof(int), numIndices, SM.device, usage, pool);
+            IB = new IndexBuffer(bit32 ? typeof(int) : typeof(short), numIndices, SM.device, usage, pool);
             size = numIndices;
          } 
          catch
@@ -51,15 +51,17 @@ namespace ScreenLib
 
       public void Fill(Array array)
       {
+         // Lock with size 0 locks the whole buffer. The buffer is unlocked even when the write
+         // fails, and any failure, including a null IB, goes on to the caller.
+         GraphicsStream gs = IB.Lock(0, 0, 0);
          try
          {
-            // Lock with size 0 locks the whole buffer. Any failure, including a null IB, is
-            // silently ignored.
-            GraphicsStream gs = IB.Lock(0, 0, 0);
             gs.Write(array);
+         }
+         finally
+         {
             IB.Unlock();
          }
-         catch{}
       }
    }
 

@@ -281,6 +281,7 @@ namespace ScreenLib
 			// PushState before it.
 			StateBlock sb = (StateBlock)renderStateStack.Pop();
 			sb.Apply();
+			sb.Dispose();
 		}
 		
 		///Render using a spefic texture
@@ -394,12 +395,13 @@ namespace ScreenLib
 		}
 		public void LoadRenderTarget(ScreenTexture t, ScreenTexture depthstencil)
 		{
-			device.SetRenderTarget(0, t.DXT.GetSurfaceLevel(0));
+			using (Surface target = t.DXT.GetSurfaceLevel(0))
+				device.SetRenderTarget(0, target);
 			if (depthstencil != null)
 			{
-				// This only records the surface and does not set it on the device; it is applied
-				// later by RestoreRenderTarget.
-				depthTargetSurface = depthstencil.DXT.GetSurfaceLevel(0);
+				// Drawn with this depth surface until RestoreRenderTarget puts the saved one back.
+				using (Surface depth = depthstencil.DXT.GetSurfaceLevel(0))
+					device.DepthStencilSurface = depth;
 			}
 		}
 		

@@ -21,7 +21,7 @@ namespace ScreenLib
 		{
 			vertexType = type;
 			
-			// Any failure leaves VB null and Size 0; callers need to check VB before using it.
+			// Any failure leaves VB null and Size 0, and Fill then throws.
 			try
 			{
 				VB = new VertexBuffer(type, numVertices, SM.device, 
@@ -48,17 +48,17 @@ namespace ScreenLib
 		//fill
 		public void Fill(Array array)
 		{
+			// Lock(0,0) locks the whole buffer, and Discard drops its old contents, so the
+			// array must supply the full data each time. A failure, including a null VB, goes on
+			// to the caller, and the buffer is unlocked.
+			Microsoft.DirectX.GraphicsStream stm = VB.Lock(0, 0, LockFlags.Discard);
 			try
 			{
-				// Lock(0,0) locks the whole buffer, and Discard drops its old contents, so the
-				// array must supply the full data each time.
-				Microsoft.DirectX.GraphicsStream stm = VB.Lock(0, 0, LockFlags.Discard);
 				stm.Write(array);
-				VB.Unlock();
 			}
-			catch
+			finally
 			{
-				//ignore an error, for now...
+				VB.Unlock();
 			}
 		}
 	}

@@ -80,6 +80,8 @@ namespace ScreenLib
 	        {
 				DXT = TextureLoader.FromFile(Screen.device, filename);
 				Screen.device.Disposing += new EventHandler(this.DeleteDeviceObjects);
+				_screen = Screen;
+				_format = DXT.GetLevelDescription(0).Format;
 				name = filename;
 				//refresh all the size information after creation
 				_width = Width;

@@ -197,7 +197,7 @@ namespace Microsoft.DirectX.Direct3D
 
 	/// <summary>Captures the device's state when made and on Capture; Apply puts it back. Every type
 	/// captures all of it.</summary>
-	public partial class StateBlock
+	public partial class StateBlock : IDisposable
 	{
 		Device device;
 		DeviceState saved = new DeviceState();
@@ -209,6 +209,7 @@ namespace Microsoft.DirectX.Direct3D
 		}
 		public void Capture() { saved.CopyFrom(device.state); }
 		public void Apply() { device.state.CopyFrom(saved); }
+		public void Dispose() { }
 	}
 
 	public partial class Device : IDisposable

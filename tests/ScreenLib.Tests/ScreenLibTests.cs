@@ -42,6 +42,10 @@ public class S3DMeshTests
 		Assert.Equal(7, v.Count);
 		Assert.Equal(new Vector3(2, 4, 0), v[6]);
 		Assert.Equal(new short[] { 0, 1, 2, 0, 2, 3, 4, 5, 6 }, (short[])mesh.GetRawIndices().ToArray(typeof(short)));
+		// A 16-bit index buffer keeps 16-bit indices.
+		ScreenIndexBuffer ib = new ScreenIndexBuffer(screen, 3, false);
+		ib.Fill(new short[] { 4, 5, 6 });
+		Assert.Equal(new short[] { 4, 5, 6 }, ib.IB.Lock(0, LockFlags.None));
 
 		mesh.Draw(true);
 		tri.DrawBoundingSphere(screen);
@@ -102,6 +106,31 @@ public class S3DMeshTests
 		Camera3D camera = new Camera3D();
 		ia.WriteVertices(camera, new Vector3(0, 0, 10), 0.5f);
 		screen.IM.DrawAll(screen);
+
+		// 45 degree steps give 8 views in a 3 x 3 grid; turned by -45 degrees the object shows its
+		// last view, column 1 and row 2.
+		Imposter eight = new Imposter(screen, a, 45, 32);
+		eight.WriteVertices(camera, new Vector3(0, 0, 10), -(float)Math.PI / 4);
+		eight.DrawCached();
+		ScreenVertexBuffer vb = (ScreenVertexBuffer)typeof(Imposter).GetField("VB", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(eight);
+		ImposterVertex[] card = (ImposterVertex[])vb.VB.Lock(0, LockFlags.None);
+		Near(1 / 3f, card[0].tu);
+		Near(2 / 3f, card[0].tv);
+		Near(1, card[5].tv);
+	}
+
+	[Fact]
+	public void ATextureDrawnIntoUsesItsOwnDepthUntilTheScreenIsRestored()
+	{
+		ScreenManager screen = MeshFiles.Screen();
+		ScreenTexture target = new ScreenTexture(screen, 8, 8, Format.A8R8G8B8, true);
+		ScreenTexture depth = new ScreenTexture(screen, 8, 8, Format.A8R8G8B8, true);
+		Surface screenDepth = screen.device.DepthStencilSurface;
+		screen.SaveRenderTarget();
+		screen.LoadRenderTarget(target, depth);
+		Assert.Same(depth.DXT.GetSurfaceLevel(0), screen.device.DepthStencilSurface);
+		screen.RestoreRenderTarget();
+		Assert.Same(screenDepth, screen.device.DepthStencilSurface);
 	}
 }
 
@@ -131,13 +160,21 @@ public class S4DMeshTests
 		Assert.InRange((p - new Vector3(5, 2, 0)).Length(), 0, 1e-4f);
 
 
+		// A root with no key frames leaves its child to follow its own: the arm's key 1 (0,0,3).
+		BoneRec bare = new BoneRec { name = "body", parent = "", keys = new float[0][] };
+		child.keys = new float[][] { new float[4], new float[] { 0, 0, 3, 0 } };
+		S4DMesh still = new S4DMesh(screen, MeshFiles.S4D(tri, child, bare));
+		still.RootBone.UpdateMatrixCache(Matrix.Identity, 1);
+		p = Vector3.TransformCoordinate(new Vector3(0, 0, 0), ((Bone)still.BoneList[0]).cachedMatrix);
+		Assert.InRange((p - new Vector3(0, 2, 3)).Length(), 0, 1e-4f);
+
 		// Vertices stand in their bone's space. At frame 1 the still root's vertex stays and the
 		// arm's follows the arm's key frame: its key (0,0,1) and place (0,2,0) take it to (0,2,1).
 		tri.bones = new int[] { 1, 1, 0 };
 		tri.xyz = new float[] { 0, 0, 0, 1, 0, 0, 0, 0, 0 };
-		BoneRec still = new BoneRec { name = "body", parent = "", keys = new float[][] { new float[4], new float[4] } };
+		BoneRec steady = new BoneRec { name = "body", parent = "", keys = new float[][] { new float[4], new float[4] } };
 		child.keys = new float[][] { new float[4], new float[] { 0, 0, 1, 0 } };
-		S4DMesh moving = new S4DMesh(screen, MeshFiles.S4D(tri, child, still));
+		S4DMesh moving = new S4DMesh(screen, MeshFiles.S4D(tri, child, steady));
 		moving.animFrame = 1;
 		moving.Draw(screen);
 		moving.meshGroup[0].UpdateAnimation(moving);
@@ -160,5 +197,6 @@ public class TextureManagerTests
 		Assert.Equal(8, t.Width);
 		Assert.Same(t, screen.TM.ReserveSpace(file));
 		Assert.Null(screen.TM.ReserveSpace(file + ".missing"));
+		Assert.Equal(8, t.MakeManagedTexture().Width);
 	}
 }

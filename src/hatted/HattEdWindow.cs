@@ -1844,6 +1844,8 @@ using MathLib;
 
 		private void menuItem3_Click(object sender, System.EventArgs e)
 		{
+			if (worldManager == null)
+				return;
 			worldManager.SaveProject(projectDesc.ModName,projectDesc.ProjectName);
 		}
 
@@ -2077,12 +2079,12 @@ using MathLib;
 
 		private void tabControl1_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
-			if (tabControl1.SelectedIndex == 0)
+			if (tabControl1.SelectedIndex == 1)
 			{
 				editMode = EditMode.GenericObject;
 				RefreshToolbarButtons();
 			}
-			if (tabControl1.SelectedIndex == 1)
+			if (tabControl1.SelectedIndex == 0)
 			{
 				propertyGridTerrain.SelectedObject = this.worldManager;
 				editMode = EditMode.GenericTerrain;
@@ -2234,6 +2236,9 @@ using MathLib;
 
 		private void btnRemoveType_Click(object sender, System.EventArgs e)
 		{
+			// Only a type's node (not the root, a group or no node) names a type to remove.
+			if (typeView.SelectedNode == null || typeView.SelectedNode.Tag == null)
+				return;
 			// Remove all entitys of that type
 			worldManager.Scene.DeleteEntsOfType((EntityType)entTypeList.typeList[(string)typeView.SelectedNode.Tag]);
 			entTypeList.typeList.Remove((string)typeView.SelectedNode.Tag);
@@ -2341,6 +2346,8 @@ using MathLib;
 
 		private void toolHatButton3_Click(object sender, System.EventArgs e)
 		{
+			if (worldManager == null)
+				return;
 			worldManager.SaveProject(projectDesc.ModName,projectDesc.ProjectName);
 		}
 
@@ -2372,7 +2379,7 @@ using MathLib;
 					System.GC.Collect();
 				}
 			}
-			else if (e.Button.Text == "Save Project")
+			else if (e.Button.Text == "Save Project" && worldManager != null)
 			{
 				worldManager.SaveProject(projectDesc.ModName,projectDesc.ProjectName);
 			}

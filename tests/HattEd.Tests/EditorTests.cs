@@ -233,6 +233,11 @@ public class EditorTests : IDisposable
 		Assert.Equal(17, w.worldManager.Height);
 		Assert.True(Get<TabControl>(w, "tabControl1").Visible);
 		Assert.Same(w.worldManager, Get<PropertyGrid>(w, "propertyGridTerrain").SelectedObject);
+		// The Objects tab (the second) picks objects, the Terrain tab (the first) no terrain tool.
+		Get<TabControl>(w, "tabControl1").SelectedIndex = 1;
+		Assert.Equal("GenericObject", Get<object>(w, "editMode").ToString());
+		Get<TabControl>(w, "tabControl1").SelectedIndex = 0;
+		Assert.Equal("GenericTerrain", Get<object>(w, "editMode").ToString());
 	}
 
 	[Fact]
@@ -257,6 +262,8 @@ public class EditorTests : IDisposable
 	[Fact]
 	public void SaveMapThenToolHatOpenProjectBringsTheWorldBack()
 	{
+		// With no project yet there is nothing to save.
+		Call(Get<ToolHat.ToolHatButton>(w, "toolHatButton3"), "OnClick", EventArgs.Empty);
 		NewProject(40, 24);
 		w.worldManager.RaiseTerrain(280, 450, 200, 50);
 		float height = HeightAt(280, 450);
@@ -397,6 +404,10 @@ public class EditorTests : IDisposable
 		Entity kept = w.worldManager.Scene.AddEnt(boulder, new Vector3(20, 0, 20));
 		w.worldManager.Scene.AddEnt(rock, new Vector3(30, 0, 30));
 		w.worldManager.Scene.AddEnt(rock, new Vector3(40, 0, 40));
+		// The root names no type: nothing is removed.
+		tree.SelectedNode = tree.Nodes[0];
+		Call(w, "btnRemoveType_Click", null, EventArgs.Empty);
+		Assert.Equal(3, w.worldManager.Scene.Entities.Count);
 		tree.SelectedNode = stone.Nodes.Cast<TreeNode>().Single(n => n.Text == "rock");
 		Call(w, "btnRemoveType_Click", null, EventArgs.Empty);
 		Assert.Equal(new[] { kept }, w.worldManager.Scene.Entities.Cast<Entity>());

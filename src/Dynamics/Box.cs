@@ -42,7 +42,7 @@ namespace Dynamics
 			GraphicsStream gs;
 			// The mesh uses the same width, height and depth as the collision box so the drawn
 			// shape matches the physics shape.
-			baseMesh = Mesh.Box(screen.device, (float)width, (float)height, (float)depth, out gs);
+			baseMesh = Mesh.Box(screen.device, width, height, depth, out gs);
 
 			solverRef = s;
 		}

@@ -61,8 +61,7 @@ namespace Dynamics
 			// At most 10 contact points are generated per geom pair.
 			Ode.ContactGeom[] firstResults = o1.Collide(o2, 10);
 
-			int num = firstResults.Length;
-			if (num > 0) 
+			if (firstResults.Length > 0) 
 			{
 				Ode.Contact[] contacts = Ode.Contact.FromContactGeomArray(firstResults);
        

@@ -324,10 +324,10 @@ namespace World{
 		{
 			FileStream fs = File.OpenRead(filename);
 			try {
-				int type = (int)FileSerializer.ReadStruct(fs,typeof(int));
+				int signature = (int)FileSerializer.ReadStruct(fs,typeof(int));
 				// The first int is a file signature; any other value is rejected before anything is
 				// read.
-				if(type!=1329869901) throw new FileLoadException("Bad file type: "+filename);
+				if(signature!=1329869901) throw new FileLoadException("Bad file type: "+filename);
 
 				int numTypes = (int)FileSerializer.ReadStruct(fs,typeof(int));
 				int numObjects = (int)FileSerializer.ReadStruct(fs,typeof(int));
@@ -377,8 +377,8 @@ namespace World{
 		{
 			FileStream fs = File.OpenRead(filename);
 			try {
-				int type = (int)FileSerializer.ReadStruct(fs,typeof(int));
-				if(type!=1329869901) throw new FileLoadException("Bad file type: "+filename);
+				int signature = (int)FileSerializer.ReadStruct(fs,typeof(int));
+				if(signature!=1329869901) throw new FileLoadException("Bad file type: "+filename);
 
 				int numTypes = (int)FileSerializer.ReadStruct(fs,typeof(int));
 				int numObjects = (int)FileSerializer.ReadStruct(fs,typeof(int));
@@ -411,7 +411,7 @@ namespace World{
 					// x and y are fractions of the map: x scales by width times spacing, and y is
 					// flipped so 0 lies at the far edge. Yaw is stored in degrees; 0.017453292 is
 					// pi/180, so 90 becomes about 1.5708 radians.
-					wm.Scene.AddEnt((EntityType)(types[(int)obj.Type]),new Microsoft.DirectX.Vector3(obj.x*wm.Width*wm.Spacing,0,(1.0f-obj.y)*wm.Height*wm.Spacing),new Microsoft.DirectX.Vector3(0,obj.yaw*0.017453292f,0));
+					wm.Scene.AddEnt((EntityType)(types[obj.Type]),new Microsoft.DirectX.Vector3(obj.x*wm.Width*wm.Spacing,0,(1.0f-obj.y)*wm.Height*wm.Spacing),new Microsoft.DirectX.Vector3(0,obj.yaw*0.017453292f,0));
 				}
 				types.Clear(); types = null;
 			} finally {
@@ -424,37 +424,37 @@ namespace World{
 		/// The node's Tag holds the relative path that GetEntityType expects.
 		/// </summary>
 		public void FillTreeView(TreeView tv) {
-			bool cont = false;
-			bool cont2 = false;
+			bool groupFound = false;
+			bool nameFound = false;
 			foreach(string str in typeList.Keys) {
 				string type = ((EntityType)(typeList[str])).Type;
 				string name = ((EntityType)(typeList[str])).Name;
-				cont = false;
-				int num = -1;
+				groupFound = false;
+				int groupIndex = -1;
 				
 				// The loop has no break, so if several groups share a text the last match is used.
 				for(int i=0;i<tv.Nodes[0].Nodes.Count;i++) {
 					if(tv.Nodes[0].Nodes[i].Text==type) {
-						cont = true;
-						num = i;
+						groupFound = true;
+						groupIndex = i;
 					}
 				}
-				if(!cont)
-					num = tv.Nodes[0].Nodes.Add(new TreeNode(type));
+				if(!groupFound)
+					groupIndex = tv.Nodes[0].Nodes.Add(new TreeNode(type));
 
-				cont2 = false;
-				for(int i=0;i<tv.Nodes[0].Nodes[num].Nodes.Count;i++) {
-					if(tv.Nodes[0].Nodes[num].Nodes[i].Text==name) {
-						cont2 = true;
+				nameFound = false;
+				for(int i=0;i<tv.Nodes[0].Nodes[groupIndex].Nodes.Count;i++) {
+					if(tv.Nodes[0].Nodes[groupIndex].Nodes[i].Text==name) {
+						nameFound = true;
 						break;
 					}
 				}
 
-				if(!cont2)
+				if(!nameFound)
 				{
 					TreeNode node = new TreeNode(((EntityType)(typeList[str])).Name);
 					node.Tag = ((EntityType)(typeList[str])).RelativePath;
-					tv.Nodes[0].Nodes[num].Nodes.Add(node);
+					tv.Nodes[0].Nodes[groupIndex].Nodes.Add(node);
 				}
 			}
 		}

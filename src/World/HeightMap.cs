@@ -92,7 +92,7 @@ namespace World
             n2 = tri[5];
             
 
-            Vector3 testPoint = new Vector3(1, 0, 0);
+            Vector3 planeNormal = new Vector3(1, 0, 0);
             float wz = GetHeightAtPosition (wx, wy, spacing , out world_position);
             // Y is the up axis, so the grid's wy goes into Z and the interpolated height goes into
             // Y. This replaces the value written through the out parameter.
@@ -100,7 +100,7 @@ namespace World
             //triangle_plane is a vertical plane that passes through the sample position;
             //its normal is in the x direction.
                         
-            triangle_plane = Plane.FromPointNormal(world_position, testPoint);
+            triangle_plane = Plane.FromPointNormal(world_position, planeNormal);
 
             // The plane normal has unit length along X, so each result is the signed X offset of a
             // vertex from the sample. For example, v0.X = 3 and wx = 2.5 give 0.5.

@@ -145,18 +145,18 @@ namespace World
 		
 		{
 			screenRef=_screen;
-			textureList[0] = screenRef.TM.ReserveSpace(_n);
-			textureList[1] = screenRef.TM.ReserveSpace(_e);
-			textureList[2] = screenRef.TM.ReserveSpace(_s);
-			textureList[3] = screenRef.TM.ReserveSpace(_w);
-			textureList[4] = screenRef.TM.ReserveSpace(_t);
-			textureList[5] = screenRef.TM.ReserveSpace(_b);
-			textureName[0]=_n;			
-			textureName[1]=_e;			
-			textureName[2]=_s;			
-			textureName[3]=_w;			
-			textureName[4]=_t;			
-			textureName[5]=_b;
+			textureList[(int)Direction.North] = screenRef.TM.ReserveSpace(_n);
+			textureList[(int)Direction.East] = screenRef.TM.ReserveSpace(_e);
+			textureList[(int)Direction.South] = screenRef.TM.ReserveSpace(_s);
+			textureList[(int)Direction.West] = screenRef.TM.ReserveSpace(_w);
+			textureList[(int)Direction.Up] = screenRef.TM.ReserveSpace(_t);
+			textureList[(int)Direction.Down] = screenRef.TM.ReserveSpace(_b);
+			textureName[(int)Direction.North]=_n;			
+			textureName[(int)Direction.East]=_e;			
+			textureName[(int)Direction.South]=_s;			
+			textureName[(int)Direction.West]=_w;			
+			textureName[(int)Direction.Up]=_t;			
+			textureName[(int)Direction.Down]=_b;
 		}
 
 		/// <summary>

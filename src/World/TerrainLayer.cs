@@ -30,7 +30,7 @@ namespace World
 		private bool drawAsGrass=false;
 		private float grassSize=0;
 		private float grassDensity=1.0f;
-		private WorldManager TM;
+		private WorldManager worldManager;
 		public ScreenManager screenRef=null;
 
 		public string Name
@@ -106,11 +106,11 @@ namespace World
 		/// Rebuilds a layer from a saved descriptor; desc.data must hold at least width*height ARGB
 		/// values.
 		/// </summary>
-		public TerrainLayer(ScreenManager screen, WorldManager tm, TerrainLayerDesc desc, DebugLib.IProgressIndicator progress)
+		public TerrainLayer(ScreenManager screen, WorldManager wm, TerrainLayerDesc desc, DebugLib.IProgressIndicator progress)
 		{
 			name = desc.name;
 			baseTexture = screen.TM.ReserveSpace(desc.textureName);
-			TM = tm;
+			worldManager = wm;
 			genMode = desc.texgenrule;
 			screenRef = screen;
 			
@@ -126,7 +126,7 @@ namespace World
 				{
 					if (progress!=null)
 						progress.Percentage = (float)(x+y*alphaWidth)/(float)(alphaWidth*alphaHeight);
-					alphaMap[x+y*alphaWidth] = Color.FromArgb((Int32)(desc.data[x+y*alphaWidth]));
+					alphaMap[x+y*alphaWidth] = Color.FromArgb(desc.data[x+y*alphaWidth]);
 				}
 			}
 			if (progress != null)
@@ -136,17 +136,17 @@ namespace World
 			UpdateDeviceTextures(0,0,alphaWidth, alphaHeight);
 		}
 
-		public TerrainLayer(ScreenManager screen, WorldManager tm, string layerName, int w, int h, ScreenTexture layertexture, TexGen rules,
+		public TerrainLayer(ScreenManager screen, WorldManager wm, string layerName, int w, int h, ScreenTexture layertexture, TexGen rules,
 			bool showgrass, ScreenTexture grasstexture, float grassheight)
 		{
-			Init(screen, tm, layerName, w,h, layertexture, rules, showgrass, grasstexture, grassheight);
+			Init(screen, wm, layerName, w,h, layertexture, rules, showgrass, grasstexture, grassheight);
 		}
 
-		private void Init(ScreenManager screen, WorldManager tm, string layerName, int w, int h, ScreenTexture layertexture, TexGen rules, bool grass, ScreenTexture grasstexture, float height)
+		private void Init(ScreenManager screen, WorldManager wm, string layerName, int w, int h, ScreenTexture layertexture, TexGen rules, bool grass, ScreenTexture grasstexture, float height)
 		{
 			name=layerName;
 			baseTexture = layertexture;
-			TM=tm;
+			worldManager=wm;
 			genMode = rules;
 			screenRef = screen;
 			// The texture may be created at a different size than requested, so the real level-0
@@ -166,9 +166,9 @@ namespace World
 		/// </summary>
 		public void GenerateDeviceTexture(IProgressIndicator progress)
 		{
-			float spacing = TM.Spacing;
-			float terrainWidth = TM.Width;
-			float terrainHeight = TM.Height;
+			float spacing = worldManager.Spacing;
+			float terrainWidth = worldManager.Width;
+			float terrainHeight = worldManager.Height;
 
 			if (progress != null)
 				progress.TextMessage = "Generating device textures for layer: "+Name;
@@ -182,19 +182,19 @@ namespace World
 			// One texel step in terrain units along each axis.
 			float dx = terrainWidth/width;
 			float dy = terrainHeight/height;
-			float test = 1.0f;
+			float alpha = 1.0f;
 			float color=1;
 
 			for(int y=0;y<height;y++)
 			{
 				for(int x=0;x<width;x++)
 				{
-					test = 1;
+					alpha = 1;
 					if (genMode == TexGen.User)	{
 						color=1-((float)alphaMap[x + y*width].A)/255.0f;
 					}
 					else if (genMode == TexGen.Slope) {
-						color = TM.GetSmoothedNormal(x*dx*spacing,y*dy*(spacing),200).Y;
+						color = worldManager.GetSmoothedNormal(x*dx*spacing,y*dy*(spacing),200).Y;
 						color *= 1.25f;
 						color = (float)Math.Pow(color,4);
 						color *= 0.5f;
@@ -202,12 +202,12 @@ namespace World
 					}
 					else if (genMode == TexGen.WaterHeight) {
 						Vector3 norm;
-						float wh = TM.GetTerrainHeight(x*dx*spacing, y*dy*spacing, out norm);
-						float h = wh-TM.WaterHeight;
-						if (wh < TM.WaterHeight)
+						float wh = worldManager.GetTerrainHeight(x*dx*spacing, y*dy*spacing, out norm);
+						float h = wh-worldManager.WaterHeight;
+						if (wh < worldManager.WaterHeight)
 							color=0;
 						else if (h <= 50)
-							color = (float)Math.Pow((double)(h/50),(double)3);
+							color = (float)Math.Pow(h/50,3);
 						else 
 							color=1;
 					} else
@@ -220,9 +220,9 @@ namespace World
 					if (float.IsNaN(color)) color=0;
 					if (color <0) color=0;
 					if (color >1) color=1;
-					test = (float)Math.Round(color*255.0f);
-					alphaMap[x + y*width] = Color.FromArgb((int)test, (int)test,(int)test,(int)test);
-					d[y, x] = (uint)Color.FromArgb((int)test,(int)test,(int)test,(int)test).ToArgb();
+					alpha = (float)Math.Round(color*255.0f);
+					alphaMap[x + y*width] = Color.FromArgb((int)alpha, (int)alpha,(int)alpha,(int)alpha);
+					d[y, x] = (uint)Color.FromArgb((int)alpha,(int)alpha,(int)alpha,(int)alpha).ToArgb();
 					if (progress != null)
 						progress.Percentage = (float)(x + y * width) / (float)(width*height);
 				}
@@ -266,8 +266,8 @@ namespace World
 		/// </summary>
 		public float GetVisibilityAt(float x, float y)
 		{
-			float nx = x/(TM.Width*TM.Spacing);
-			float ny = y/(TM.Height*TM.Spacing);
+			float nx = x/(worldManager.Width*worldManager.Spacing);
+			float ny = y/(worldManager.Height*worldManager.Spacing);
 			int atX = (int)(nx*alphaWidth);
 			int atY = (int)(ny*alphaHeight);
 			return alphaMap[atX+ atY*alphaWidth].A;
@@ -284,10 +284,10 @@ namespace World
 			if (genMode != TexGen.User) return;
 			Vector3 hit;
 			float dist;
-			if (TM.IntersectTerrain(x,y,3000, out hit))
+			if (worldManager.IntersectTerrain(x,y,3000, out hit))
 			{
-				float nx = hit.X/(TM.Width*TM.Spacing);
-				float ny = hit.Z/(TM.Height*TM.Spacing);
+				float nx = hit.X/(worldManager.Width*worldManager.Spacing);
+				float ny = hit.Z/(worldManager.Height*worldManager.Spacing);
 				int atX = (int)(nx*alphaWidth);
 				int atY = (int)(ny*alphaHeight);
 				if (atX < 0 || atY < 0 || atX >= alphaWidth || atY >= alphaHeight)

@@ -31,8 +31,6 @@ namespace World
 		{
 			if (mesh == null)
 				return;
-			Vector3 lqtest = location;
-			lqtest.Y += mesh.Box.max.Y;
 		
 			Vector3 d = location - cam.Position;
 			float dist = d.Length();

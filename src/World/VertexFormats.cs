@@ -55,7 +55,7 @@ namespace World
 	/// <summary>
 	/// Holds terrain buffers plus point and normal-line lists, which stay null until assigned.
 	/// </summary>
-	public class WTF
+	public class TerrainBuffers
 	{
 		public ScreenLib.ScreenVertexBuffer		VB;
 		public ScreenLib.ScreenIndexBuffer		IB;

@@ -40,7 +40,7 @@ namespace World
 		private Atmosphere atmos;
 		private Scene scene;
 		private World.Dynamics.Solver solver;
-		private WTF terrain = new WTF();
+		private TerrainBuffers terrain = new TerrainBuffers();
 		private ScreenTexture shadowMap = null;
 		private ScreenTexture reflection = null;
 

@@ -11,7 +11,7 @@ namespace MathLib
 	{
 		public static float DegreeToRadian(float degree)
 		{
-			return degree * (float)(System.Math.PI / (double)180);
+			return degree * (float)(System.Math.PI / 180);
 		}
 		
 		public static float RadianToDegree(float radian) 
@@ -46,7 +46,7 @@ namespace MathLib
 		//returns the distance from a plane to a point
 		public static float PlaneDistanceToPoint(Plane p, Vector3 Point) 
 		{
-			return (float)(Point.X * p.A + Point.Y * p.B + Point.Z * p.C + p.D);
+			return Point.X * p.A + Point.Y * p.B + Point.Z * p.C + p.D;
 		}		
 	}
 }

@@ -290,11 +290,11 @@ namespace MathLib
 			if(sides_splitted.Count == 2)
 			{
 				// Indices were added in ascending order, so first_side is always less than
-				// next_don_side.
+				// second_side.
 				int first_side = (int)sides_splitted[0];
-				int next_don_side=(int)sides_splitted[1];
+				int second_side=(int)sides_splitted[1];
 
-				if(first_side <= 1 && next_don_side >= 2) //if the triangle intersects a side face and a top or bottom face
+				if(first_side <= 1 && second_side >= 2) //if the triangle intersects a side face and a top or bottom face
 				{
 					return true; //then the triangle is visible
 				}

@@ -104,11 +104,11 @@ namespace ScreenLib
          // The mesh height sets both the ortho view size and the card size, so the card keeps the
          // mesh's world height; a flat mesh (zero height) gives a zero-sized view and a divide by
          // zero in scale.
-         float m = sourceMesh.Box.max.Y - sourceMesh.Box.min.Y;
-         worldHeight = m;      
+         float meshHeight = sourceMesh.Box.max.Y - sourceMesh.Box.min.Y;
+         worldHeight = meshHeight;      
          // Kept so WriteVertices can lift the card by the mesh's lowest point.
          offsetY = sourceMesh.Box.min.Y;
-         Matrix ortho = Matrix.OrthoLH(m, m, 1, 1000);
+         Matrix ortho = Matrix.OrthoLH(meshHeight, meshHeight, 1, 1000);
 
          screenRef.PushProjection();
          screenRef.LoadProjectionMatrix(ortho);
@@ -130,7 +130,7 @@ namespace ScreenLib
                screenRef.device.RenderState.AlphaBlendEnable = false;
                screenRef.device.RenderState.AlphaTestEnable = true;
 
-               float scale = 1F/m;
+               float scale = 1F/meshHeight;
                Matrix s = Matrix.Scaling(scale*texSize, scale*texSize, scale*texSize );
                // Centres the mesh vertically and pushes it to z = 500, inside the 1 to 1000 depth
                // range of the ortho projection.
@@ -241,13 +241,13 @@ namespace ScreenLib
             DrawCached();
          }
 
-         Vector3 enemyLoc = location - camera.Position;
-         enemyLoc.Normalize();
-         float angleRadians = Etc.CheckAngle(enemyLoc.X, enemyLoc.Z);
+         Vector3 toObject = location - camera.Position;
+         toObject.Normalize();
+         float angleDegrees = Etc.CheckAngle(toObject.X, toObject.Z);
          
          // Turns the card to face the camera; negangle is the camera's angle relative to the
          // object's own yaw, wrapped into 0 to 360.
-         float posAngle = -angleRadians + 90;
+         float posAngle = -angleDegrees + 90;
          float negangle = posAngle - Etc.RadianToDegree(yaw);
 
          while(negangle >= 360) negangle -= 360;
@@ -333,11 +333,11 @@ namespace ScreenLib
       /// </summary>
       public void DrawOptimized(Camera3D camera, Vector3 location, float yaw)
       {
-         Vector3 enemyLoc = location - camera.Position;
-         enemyLoc.Normalize();
-         float angleRadians = Etc.CheckAngle(enemyLoc.X, enemyLoc.Z);
+         Vector3 toObject = location - camera.Position;
+         toObject.Normalize();
+         float angleDegrees = Etc.CheckAngle(toObject.X, toObject.Z);
          
-         float posAngle = -angleRadians + 90;
+         float posAngle = -angleDegrees + 90;
          float negangle = posAngle - Etc.RadianToDegree(yaw);
 
          while(negangle >= 360) negangle -= 360;
@@ -415,11 +415,11 @@ namespace ScreenLib
       /// </summary>
       public void Draw(Camera3D camera, Vector3 location, float yaw)
       {
-         Vector3 enemyLoc = location - camera.Position;
-         enemyLoc.Normalize();
-         float angleRadians = Etc.CheckAngle(enemyLoc.X, enemyLoc.Z);
+         Vector3 toObject = location - camera.Position;
+         toObject.Normalize();
+         float angleDegrees = Etc.CheckAngle(toObject.X, toObject.Z);
          
-         float posAngle = -angleRadians + 90;
+         float posAngle = -angleDegrees + 90;
          float negangle = posAngle - Etc.RadianToDegree(yaw);
 
          while(negangle >= 360) negangle -= 360;

@@ -21,15 +21,15 @@ namespace ScreenLib
       private S3DMesh ReserveSpace(string filename)
       {
          //checking whether mesh file has already been put into memory
-         S3DMesh test = (S3DMesh)meshTable[filename];
-         if(test == null)
+         S3DMesh cached = (S3DMesh)meshTable[filename];
+         if(cached == null)
          {
             S3DMesh newmesh = new S3DMesh(SM, filename);
             meshTable[filename] = newmesh;
             return newmesh;
          }
 
-         return test;
+         return cached;
 
       }
 

@@ -320,7 +320,7 @@ namespace ScreenLib
 			// Each vertex is first reset from its bind-pose copy, so the results never build up
 			// across frames.
 			for (int i = 0; i < baseVertices.Length; ++i) {
-				workBuffer[i] = (S4DMeshVertex)baseVertices[i];
+				workBuffer[i] = baseVertices[i];
 			
 				Bone b = (Bone)mesh.BoneList[baseVertices[i].boneIndex];
 				workBuffer[i].v.TransformCoordinate(b.cachedMatrix);

@@ -90,7 +90,7 @@ namespace ScreenLib
 
 			// Built from the client rectangle at construction time, so it does not follow later
 			// window resizes.
-			frustrum = new MathLib.Frustrum(d3ddevice,new Vector3(0,0,0),0.0f,0.0f, win.ClientRectangle.Width,(float)win.ClientRectangle.Height);
+			frustrum = new MathLib.Frustrum(d3ddevice,new Vector3(0,0,0),0.0f,0.0f, win.ClientRectangle.Width,win.ClientRectangle.Height);
 		}
 		
 		public void InvalidateDeviceObjects(object sender, EventArgs e)
@@ -468,28 +468,28 @@ namespace ScreenLib
 			verts[0].Rhw = 1;
 			verts[0].Tu = 0;
 			verts[0].Tv = 0;
-			verts[0].Color = System.Drawing.Color.FromArgb((int)255,255,255,255).ToArgb();
+			verts[0].Color = System.Drawing.Color.FromArgb(255,255,255,255).ToArgb();
 			verts[1].X = x + sd.Width;
 			verts[1].Y = y;
 			verts[1].Z = .5f;
 			verts[1].Rhw = 1;
 			verts[1].Tu = 1;
 			verts[1].Tv = 0;
-			verts[1].Color = System.Drawing.Color.FromArgb((int)255,255,255,255).ToArgb();
+			verts[1].Color = System.Drawing.Color.FromArgb(255,255,255,255).ToArgb();
 			verts[2].X = x;
 			verts[2].Y = y + sd.Height;
 			verts[2].Z = .5f;
 			verts[2].Rhw = 1;
 			verts[2].Tu = 0;
 			verts[2].Tv = 1;
-			verts[2].Color = System.Drawing.Color.FromArgb((int)255,255,255,255).ToArgb();
+			verts[2].Color = System.Drawing.Color.FromArgb(255,255,255,255).ToArgb();
 			verts[3].X = x + sd.Width;
 			verts[3].Y = y + sd.Height;
 			verts[3].Z = .5f;
 			verts[3].Rhw = 1;
 			verts[3].Tu = 1;
 			verts[3].Tv = 1;
-			verts[3].Color = System.Drawing.Color.FromArgb((int)255,255,255,255).ToArgb();
+			verts[3].Color = System.Drawing.Color.FromArgb(255,255,255,255).ToArgb();
 
 
 			device.VertexFormat = CustomVertex.TransformedColoredTextured.Format;

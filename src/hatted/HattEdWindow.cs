@@ -187,7 +187,7 @@ using MathLib;
 			sphereMesh = Mesh.Sphere(screen.device,1.0f,16,16);
 			entTypeList = new EntityTypeList();
 
-			ConsoleThread();
+			ShowConsole();
 		}
 
 
@@ -196,7 +196,7 @@ using MathLib;
 		/// Mono, a second UI thread shares libgdiplus and Xlib unsafely. GameConsole.GConsole is
 		/// pointed at it so other code can write to it.
 		/// </summary>
-		public void ConsoleThread()
+		public void ShowConsole()
 		{
 			console = new ConsoleForm();
 			GameConsole.GConsole = console;

@@ -159,7 +159,6 @@ public class S4DMeshTests
 		Vector3 p = Vector3.TransformCoordinate(new Vector3(0, 0, 0), arm.cachedMatrix);
 		Assert.InRange((p - new Vector3(5, 2, 0)).Length(), 0, 1e-4f);
 
-
 		// A root with no key frames leaves its child to follow its own: the arm's key 1 (0,0,3).
 		BoneRec bare = new BoneRec { name = "body", parent = "", keys = new float[0][] };
 		child.keys = new float[][] { new float[4], new float[] { 0, 0, 3, 0 } };
